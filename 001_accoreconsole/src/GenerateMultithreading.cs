@@ -1,0 +1,31 @@
+using CadModelLib.CadModel;
+using CadModelLib.ThirdPary.faceToNormal;
+using CadModelLib.ThirdPary.vector;
+using CadModelLib.Util;
+using System.Collections.Generic;
+
+namespace accoreconsole
+{
+    //负责执行并行写文件的线程
+    public class GenerateMultithreading
+    {
+        //写json文件
+        public static void ThreadGeneratingJsonFile(FileContent file)
+        {
+            FileContent fileContent = new FileContent()
+            {
+                content = file.content,
+                filePath = file.filePath
+            };
+            // The content is written as given, unlike FileHelp.FileWriteLine(FileContent), which
+            // serializes it to JSON first.
+            FileHelp.FileWriteLine(fileContent.content, fileContent.filePath);
+        }
+
+
+        public static void ThreadGeneratingDB(List<string> file)
+        {
+            GenerateCadSqlDB.AddCommandTextDB(file);
+        }
+    }
+}
