@@ -1,6 +1,4 @@
 using CadModelLib.CadModel;
-using CadModelLib.ThirdPary.vector;
-using CadModelLib.Util;
 using Newtonsoft.Json;
 using System;
 using System.IO;

@@ -16,6 +16,7 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using Tools;
+using static accoreconsole.Tools;
 using Autodesk.AutoCAD.Colors;
 using CadModelLib.CadModel.Common;
 using System.IO;

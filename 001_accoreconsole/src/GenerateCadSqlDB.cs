@@ -2,6 +2,7 @@ using System;
 using System.Data.SQLite;
 using System.Collections.Generic;
 using Tools;
+using static accoreconsole.Tools;
 
 namespace accoreconsole
 {

@@ -1,7 +1,4 @@
 using CadModelLib.CadModel;
-using CadModelLib.ThirdPary.faceToNormal;
-using CadModelLib.ThirdPary.vector;
-using CadModelLib.Util;
 using System.Collections.Generic;
 
 namespace accoreconsole

@@ -18,14 +18,8 @@ namespace accoreconsole
     /// Static helpers used by the converter. Any state that must last between calls lives in
     /// CommonVariables.
     /// </summary>
-    public class Tools
+    public partial class Tools
     {
-        /// <summary>
-        /// One shared instance. GetFontName reads its TextStyleDic and UpdateFontUniqueChars adds
-        /// to its wordLits, so every caller sees the same font data.
-        /// </summary>
-        public static CommonVariables CommonVariables = new CommonVariables();
-        
 	    public static Document GetDocument()
         {
             return Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
