@@ -5,6 +5,7 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using Xunit;
+using CV = accoreconsole.Tools.CommonVariables;
 
 namespace Tests
 {
@@ -13,11 +14,11 @@ namespace Tests
         private static string NewOutput(bool cesium, int paper)
         {
             string outPath = Path.Combine(Path.GetTempPath(), "sqlite-" + Guid.NewGuid().ToString("N"));
-            Tools.CommonVariables.EntityInfo = Directory.CreateDirectory(Path.Combine(outPath, "ids"));
-            Tools.CommonVariables.dwgFileName = "plan";
-            Tools.CommonVariables.cadIsWriteDB = true;
-            Tools.CommonVariables.cadisCesiumDB = cesium;
-            Tools.CommonVariables.cadIsPaper = paper;
+            CV.EntityInfo = Directory.CreateDirectory(Path.Combine(outPath, "ids"));
+            CV.dwgFileName = "plan";
+            CV.cadIsWriteDB = true;
+            CV.cadisCesiumDB = cesium;
+            CV.cadIsPaper = paper;
             string dbPath = Path.Combine(outPath, "plan.db");
             GenerateCadSqlDB.NewTable(dbPath);
             return dbPath;

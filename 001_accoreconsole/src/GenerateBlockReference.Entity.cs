@@ -1,4 +1,5 @@
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.DatabaseServices.Filters;
 using Autodesk.AutoCAD.Geometry;
 using CadModelLib.CadModel.Block;
 using CadModelLib.CadModel.Common;
@@ -192,6 +193,12 @@ namespace accoreconsole
             }
             else if (ent is Viewport viewport)
             {
+                // Viewport 1 is the layout's own sheet, not a view into model space; a viewport
+                // that is off shows nothing.
+                if (viewport.Number == 1 || !viewport.On)
+                {
+                    return false;
+                }
                 string layoutName = string.IsNullOrEmpty(layout) ? "Model" : layout;
                 if (!cadEntityList.LayOutsByViewPort.ContainsKey(layoutName))
                 {

@@ -18,6 +18,7 @@ using System.Text;
 using Tools;
 using static accoreconsole.Tools;
 using Autodesk.AutoCAD.Colors;
+using Color = Autodesk.AutoCAD.Colors.Color;
 using CadModelLib.CadModel.Common;
 using System.IO;
 

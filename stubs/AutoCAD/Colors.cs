@@ -30,10 +30,6 @@ namespace Autodesk.AutoCAD.Colors
         public short ColorIndex { get; }
         public bool IsByLayer => ColorMethod == ColorMethod.ByLayer;
         public bool IsByBlock => ColorMethod == ColorMethod.ByBlock;
-        public bool IsByAci => ColorMethod == ColorMethod.ByAci;
-        public byte Red => ColorValue.R;
-        public byte Green => ColorValue.G;
-        public byte Blue => ColorValue.B;
 
         public System.Drawing.Color ColorValue
         {
@@ -67,7 +63,7 @@ namespace Autodesk.AutoCAD.Colors
             obj is Color c && c.ColorMethod == ColorMethod && c.ColorIndex == ColorIndex && c.r == r && c.g == g && c.b == b;
         public override int GetHashCode() => ((int)ColorMethod << 24) ^ (ColorIndex << 12) ^ (r << 16) ^ (g << 8) ^ b;
         public override string ToString() =>
-            IsByLayer ? "BYLAYER" : IsByBlock ? "BYBLOCK" : IsByAci ? ColorIndex.ToString() : $"{r},{g},{b}";
+            IsByLayer ? "BYLAYER" : IsByBlock ? "BYBLOCK" : ColorMethod == ColorMethod.ByAci ? ColorIndex.ToString() : $"{r},{g},{b}";
 
         private static readonly byte[][] Standard =
         {

@@ -15,9 +15,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get; }
         public static Point2d Origin => new Point2d(0, 0);
         public double GetDistanceTo(Point2d p) => (p - this).Length;
-        public double[] ToArray() => new[] { X, Y };
         public Point2d TransformBy(Matrix3d m) { var p = new Point3d(X, Y, 0).TransformBy(m); return new Point2d(p.X, p.Y); }
-        public Vector2d GetAsVector() => new Vector2d(X, Y);
         public static Vector2d operator -(Point2d a, Point2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
         public static Point2d operator +(Point2d a, Vector2d v) => new Point2d(a.X + v.X, a.Y + v.Y);
         public static Point2d operator -(Point2d a, Vector2d v) => new Point2d(a.X - v.X, a.Y - v.Y);
@@ -34,13 +32,10 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector2d(double x, double y) { X = x; Y = y; }
         public double X { get; }
         public double Y { get; }
-        public static Vector2d XAxis => new Vector2d(1, 0);
-        public static Vector2d YAxis => new Vector2d(0, 1);
         public double Length => Math.Sqrt(X * X + Y * Y);
         /// <summary>Direction from +X, in [0, 2π).</summary>
         public double Angle => Geo.Norm(Math.Atan2(Y, X));
         public Vector2d GetNormal() { var l = Length; return l == 0 ? this : new Vector2d(X / l, Y / l); }
-        public double DotProduct(Vector2d v) => X * v.X + Y * v.Y;
         public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
         public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
         public static Vector2d operator *(Vector2d a, double s) => new Vector2d(a.X * s, a.Y * s);
@@ -51,7 +46,7 @@ namespace Autodesk.AutoCAD.Geometry
     public struct Point3d : IEquatable<Point3d>
     {
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
-        public Point3d(double[] xyz) { X = xyz[0]; Y = xyz[1]; Z = xyz.Length > 2 ? xyz[2] : 0; }
+        internal Point3d(double[] xyz) { X = xyz[0]; Y = xyz[1]; Z = xyz.Length > 2 ? xyz[2] : 0; }
         public double X { get; }
         public double Y { get; }
         public double Z { get; }
@@ -59,7 +54,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double DistanceTo(Point3d p) => (p - this).Length;
         public double[] ToArray() => new[] { X, Y, Z };
         public Vector3d GetAsVector() => new Vector3d(X, Y, Z);
-        public Point2d Convert2d() => new Point2d(X, Y);
         public Point3d TransformBy(Matrix3d m)
         {
             var a = m.Values;
@@ -94,8 +88,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d GetNormal() { var l = Length; return l == 0 ? this : this / l; }
         public double DotProduct(Vector3d v) => X * v.X + Y * v.Y + Z * v.Z;
         public Vector3d CrossProduct(Vector3d v) => new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
-        public Vector3d Negate() => this * -1;
-        public double[] ToArray() => new[] { X, Y, Z };
         /// <summary>
         /// A unit vector at right angles to this one, by the rule DXF uses for an entity's
         /// X axis: Z × this, or Y × this when this lies within 1/64 of the Z axis.
@@ -160,9 +152,7 @@ namespace Autodesk.AutoCAD.Geometry
         internal double[] Values => m ?? Identity16;
         private static readonly double[] Identity16 = { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
         public static Matrix3d Identity => new Matrix3d(Identity16);
-        public double this[int row, int column] => Values[row * 4 + column];
         public double[] ToArray() => (double[])Values.Clone();
-        public Vector3d Translation => new Vector3d(Values[3], Values[7], Values[11]);
 
         public static Matrix3d operator *(Matrix3d a, Matrix3d b)
         {
@@ -173,11 +163,9 @@ namespace Autodesk.AutoCAD.Geometry
                         r[i * 4 + j] += x[i * 4 + k] * y[k * 4 + j];
             return new Matrix3d(r);
         }
-        public Matrix3d PreMultiplyBy(Matrix3d left) => left * this;
-        public Matrix3d PostMultiplyBy(Matrix3d right) => this * right;
 
         /// <summary>Determinant of the upper 3×3 part; negative for a mirroring transform.</summary>
-        public double Determinant
+        internal double Determinant
         {
             get
             {
@@ -233,18 +221,6 @@ namespace Autodesk.AutoCAD.Geometry
             return Displacement(center.GetAsVector()) * r * Displacement(-center.GetAsVector());
         }
 
-        /// <summary>Reflection in the plane through point with the given normal.</summary>
-        public static Matrix3d Mirroring(Point3d point, Vector3d normal)
-        {
-            var n = normal.GetNormal();
-            var r = new Matrix3d(new double[] {
-                1 - 2 * n.X * n.X, -2 * n.X * n.Y, -2 * n.X * n.Z, 0,
-                -2 * n.X * n.Y, 1 - 2 * n.Y * n.Y, -2 * n.Y * n.Z, 0,
-                -2 * n.X * n.Z, -2 * n.Y * n.Z, 1 - 2 * n.Z * n.Z, 0,
-                0, 0, 0, 1 });
-            return Displacement(point.GetAsVector()) * r * Displacement(-point.GetAsVector());
-        }
-
         /// <summary>
         /// The transform that takes the first coordinate system onto the second: a point with
         /// coordinates (a,b,c) in the first system goes to the point with the same coordinates in
@@ -260,13 +236,13 @@ namespace Autodesk.AutoCAD.Geometry
             new Matrix3d(new double[] { x.X, y.X, z.X, o.X, x.Y, y.Y, z.Y, o.Y, x.Z, y.Z, z.Z, o.Z, 0, 0, 0, 1 });
 
         /// <summary>Maps a plane's own coordinates (origin at 0, Z along normal) to world space.</summary>
-        public static Matrix3d PlaneToWorld(Vector3d normal)
+        internal static Matrix3d PlaneToWorld(Vector3d normal)
         {
             var z = normal.GetNormal();
             var x = z.GetPerpendicularVector();
             return CoordSys(Point3d.Origin, x, z.CrossProduct(x), z);
         }
-        public static Matrix3d WorldToPlane(Vector3d normal) => PlaneToWorld(normal).Inverse();
+        internal static Matrix3d WorldToPlane(Vector3d normal) => PlaneToWorld(normal).Inverse();
 
         public override string ToString() => "(" + string.Join(",", Values.Select(v => v.ToString(CultureInfo.InvariantCulture))) + ")";
     }
@@ -320,7 +296,7 @@ namespace Autodesk.AutoCAD.Geometry
             for (int i = 0; i < n; i++) r[i] = PointAt(ParamStart + (ParamEnd - ParamStart) * i / (n - 1));
             return r;
         }
-        public Curve2d GetTransformedCopy(Matrix3d m) => new TransformedCurve2d(this, m);
+        internal Curve2d GetTransformedCopy(Matrix3d m) => new TransformedCurve2d(this, m);
     }
 
     internal class TransformedCurve2d : Curve2d
@@ -338,7 +314,6 @@ namespace Autodesk.AutoCAD.Geometry
         public LineSegment2d(Point2d startPoint, Point2d endPoint) { s = startPoint; e = endPoint; }
         public override Point2d StartPoint => s;
         public override Point2d EndPoint => e;
-        public double Length => s.GetDistanceTo(e);
         internal override double ParamStart => 0;
         internal override double ParamEnd => 1;
         internal override Point2d PointAt(double t) => s + (e - s) * t;
@@ -384,7 +359,7 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector2d MajorAxis { get; }
         public double MajorRadius => MajorAxis.Length;
         public double MinorRadius { get; }
-        public Vector2d MinorAxis => new Vector2d(-MajorAxis.Y, MajorAxis.X).GetNormal() * MinorRadius;
+        internal Vector2d MinorAxis => new Vector2d(-MajorAxis.Y, MajorAxis.X).GetNormal() * MinorRadius;
         public double StartAngle { get; }
         public double EndAngle { get; }
         internal override double ParamStart => Geo.AngleToParam(StartAngle, MinorRadius / MajorRadius);
@@ -402,11 +377,8 @@ namespace Autodesk.AutoCAD.Geometry
     /// <summary>Base of the spline curves; its parameter is the knot range.</summary>
     public abstract class SplineEntity2d : Curve2d
     {
-        public abstract int Degree { get; }
         public abstract int NumControlPoints { get; }
         public abstract Point2d GetControlPointAt(int index);
-        public abstract int NumKnots { get; }
-        public abstract double GetKnotAt(int index);
         public double StartParameter => ParamStart;
         public double EndParameter => ParamEnd;
         public Point2d EvaluatePoint(double param) => PointAt(param);
@@ -421,11 +393,8 @@ namespace Autodesk.AutoCAD.Geometry
             this.degree = degree; ctrl = controlPoints.ToArray(); this.knots = knots.ToArray(); this.weights = weights?.ToArray();
             Nurbs.Check(degree, ctrl.Length, this.knots, this.weights);
         }
-        public override int Degree => degree;
         public override int NumControlPoints => ctrl.Length;
         public override Point2d GetControlPointAt(int index) => ctrl[index];
-        public override int NumKnots => knots.Length;
-        public override double GetKnotAt(int index) => knots[index];
         internal override double ParamStart => knots[degree];
         internal override double ParamEnd => knots[knots.Length - degree - 1];
         internal override Point2d PointAt(double t)
@@ -440,7 +409,6 @@ namespace Autodesk.AutoCAD.Geometry
     {
         private readonly Curve2d[] curves;
         public CompositeCurve2d(Curve2d[] curves) { this.curves = curves; }
-        public Curve2d[] GetCurves() => (Curve2d[])curves.Clone();
         internal override double ParamStart => 0;
         internal override double ParamEnd => curves.Length;
         internal override Point2d PointAt(double t)
@@ -481,9 +449,6 @@ namespace Autodesk.AutoCAD.Geometry
         public LineSegment3d(Point3d startPoint, Point3d endPoint) { StartPoint = startPoint; EndPoint = endPoint; }
         public Point3d StartPoint { get; }
         public Point3d EndPoint { get; }
-        public double Length => StartPoint.DistanceTo(EndPoint);
-        public Vector3d Direction => (EndPoint - StartPoint).GetNormal();
-        public Point3d MidPoint => StartPoint + (EndPoint - StartPoint) * 0.5;
     }
 
     /// <summary>
@@ -492,8 +457,6 @@ namespace Autodesk.AutoCAD.Geometry
     /// </summary>
     public class CircularArc3d
     {
-        public CircularArc3d(Point3d center, Vector3d normal, double radius)
-            : this(center, normal, normal.GetPerpendicularVector(), radius, 0, 2 * Math.PI) { }
         public CircularArc3d(Point3d center, Vector3d normal, Vector3d referenceVector, double radius, double startAngle, double endAngle)
         {
             Center = center; Normal = normal.GetNormal(); ReferenceVector = referenceVector.GetNormal(); Radius = radius;
@@ -507,7 +470,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double EndAngle { get; }
         public Point3d StartPoint => PointAt(StartAngle);
         public Point3d EndPoint => PointAt(EndAngle);
-        public Point3d PointAt(double angle)
+        internal Point3d PointAt(double angle)
         {
             var y = Normal.CrossProduct(ReferenceVector);
             return Center + ReferenceVector * (Radius * Math.Cos(angle)) + y * (Radius * Math.Sin(angle));
