@@ -103,6 +103,8 @@ namespace Example
                 DBDictionary layouts = (DBDictionary)trans.GetObject(db.LayoutDictionaryId, OpenMode.ForRead);
                 Layout layout = (Layout)trans.GetObject(layouts.GetAt("Layout1"), OpenMode.ForRead);
                 BlockTableRecord paper = (BlockTableRecord)trans.GetObject(layout.BlockTableRecordId, OpenMode.ForWrite);
+                // The first viewport of a layout is the sheet itself, the second a view into model space.
+                paper.AppendEntity(new Viewport() { CenterPoint = new Point3d(148.5, 105, 0), Width = 297, Height = 210, ViewCenter = new Point2d(148.5, 105), ViewHeight = 210 });
                 paper.AppendEntity(new Viewport() { CenterPoint = new Point3d(150, 100, 0), Width = 200, Height = 150, ViewCenter = new Point2d(3000, 2000), ViewHeight = 6000 });
                 paper.AppendEntity(new DBText() { TextString = "Sheet 1", Position = new Point3d(20, 20, 0), Height = 5, TextStyleName = "Sans" });
                 trans.Commit();

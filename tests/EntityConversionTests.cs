@@ -33,6 +33,7 @@ namespace Tests
             CV.FontInfo = Directory.CreateDirectory(Path.Combine(root, "font"));
             CV.dwgFileName = "plan";
             CV.cadIsWriteDB = false;
+            CV.cadIsPaper = 0;
             CV.EnableViewportFilter = 0;
             CV.ViewPort.Clear();
             CV.PaperSpaceNames.Clear();
@@ -200,7 +201,6 @@ namespace Tests
         {
             CV.cadIsWriteDB = true;
             CV.cadisCesiumDB = false;
-            CV.cadIsPaper = 0;
             string dbPath = Path.Combine(root, "plan.db");
             GenerateCadSqlDB.NewTable(dbPath);
             var box = new Solid3d();
