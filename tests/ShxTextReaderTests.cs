@@ -1,5 +1,8 @@
 using accoreconsole;
+using Autodesk.AutoCAD.DatabaseServices;
 using CadModelLib.CadModel.Font;
+using Example;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -125,6 +128,43 @@ namespace Tests
             Assert.Equal("\\u4E2D", reader.GetCodeValue(0x4E2D));
             Assert.Equal("m 0 0|l 0 1|m 1 1 / 0 0 0 1", Describe(reader.ReadCode(0x31)));
             Assert.Equal("m 0 0|l 0 1|m 2 0|l 2 2|l 3 2|a 3 1 1 1.5708 0 1 / 0 0 4 2", Describe(reader.ReadCode(0x4E2D)));
+        }
+
+        [Fact]
+        public void ShxStyleExportsTheGlyphsOfTheDrawingsCharactersOnly()
+        {
+            // A shapes font with A, B and C, installed beside the plug-in; the drawing writes "BA".
+            Host.Install(ConvertedSample.PluginDir, "simsun.ttf", "malgun.ttf");
+            byte[][] shapes = { Name("T", 6, 2, 0, 0), Name("A", 1, 0x12, 0), Name("B", 1, 0x10, 0), Name("C", 1, 0x14, 0) };
+            using (var w = new BinaryWriter(File.Create(Path.Combine(ConvertedSample.PluginDir, "Fonts", "abc.shx"))))
+            {
+                w.Write(Header("shapes"));
+                w.Write((ushort)0); w.Write((ushort)0x43); w.Write((ushort)shapes.Length);
+                for (int i = 0; i < shapes.Length; i++)
+                {
+                    w.Write((ushort)(i == 0 ? 0 : 0x40 + i)); w.Write((ushort)shapes[i].Length);
+                }
+                foreach (byte[] shape in shapes)
+                {
+                    w.Write(shape);
+                }
+            }
+            Database db = new Database();
+            using (Transaction trans = db.TransactionManager.StartTransaction())
+            {
+                ((TextStyleTable)trans.GetObject(db.TextStyleTableId, OpenMode.ForWrite)).Add(new TextStyleTableRecord() { Name = "Abc", FileName = "abc.shx" });
+                BlockTable blocks = (BlockTable)trans.GetObject(db.BlockTableId, OpenMode.ForRead);
+                ((BlockTableRecord)trans.GetObject(blocks[BlockTableRecord.ModelSpace], OpenMode.ForWrite)).AppendEntity(new DBText() { TextString = "BA", TextStyleName = "Abc" });
+                trans.Commit();
+            }
+            string outPath = Path.Combine(Path.GetTempPath(), "shx-" + Guid.NewGuid().ToString("N"));
+            Host.Open(db, Path.Combine(outPath, "plan.dwg"));
+
+            Assert.True(ConvertCommand.Convert(db, Path.Combine(outPath, "plan.dwg"), outPath));
+            JObject typeface = JObject.Parse(File.ReadAllText(Path.Combine(outPath, "fonts", "abc.shx0.typeface.json")));
+            Assert.Equal(new[] { "A", "B" }, ((JObject)typeface["glyphs"]).Properties().Select(p => p.Name).OrderBy(n => n));
+            Assert.Equal("m 0 0 l 1 1 ", (string)typeface["glyphs"]["A"]["o"]);
+            Assert.Equal(6, (int)typeface["up"]);
         }
     }
 }
