@@ -66,6 +66,5 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         internal Editor() { }
         public void WriteMessage(string message) => Console.Out.Write(message);
-        public void WriteMessage(string format, params object[] args) => Console.Out.Write(format, args);
     }
 }

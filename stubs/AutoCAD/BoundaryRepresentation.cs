@@ -1,5 +1,5 @@
 // Stand-in for AutoCAD's boundary representation and meshing (Autodesk.AutoCAD.BoundaryRepresentation).
-// A Brep is read from a Solid3d's planar faces: its vertices, its edges, and a Mesh2d whose
+// A Brep is read from a Solid3d's planar faces: its vertices and a Mesh2d whose
 // elements are the faces themselves (quadrilaterals and triangles stay whole, larger polygons
 // are fanned into triangles), each wound counter-clockwise seen from outside.
 using System;
@@ -24,7 +24,6 @@ namespace Autodesk.AutoCAD.BoundaryRepresentation
 
     public class Edge
     {
-        internal Edge(Vertex v1, Vertex v2) { Vertex1 = v1; Vertex2 = v2; }
         public Vertex Vertex1 { get; }
         public Vertex Vertex2 { get; }
     }
@@ -38,21 +37,6 @@ namespace Autodesk.AutoCAD.BoundaryRepresentation
             Faces = solid.Faces.ToList();
         }
         public IEnumerable<Vertex> Vertices => Faces.SelectMany(f => f).Distinct().Select(p => new Vertex(p)).ToList();
-        public IEnumerable<Edge> Edges
-        {
-            get
-            {
-                var seen = new HashSet<Tuple<Point3d, Point3d>>();
-                var r = new List<Edge>();
-                foreach (var f in Faces)
-                    for (int i = 0; i < f.Length; i++)
-                    {
-                        Point3d a = f[i], b = f[(i + 1) % f.Length];
-                        if (seen.Add(Tuple.Create(a, b)) && seen.Add(Tuple.Create(b, a))) r.Add(new Edge(new Vertex(a), new Vertex(b)));
-                    }
-                return r;
-            }
-        }
         public void Dispose() { }
     }
 

@@ -13,7 +13,6 @@ namespace Autodesk.AutoCAD.Colors
         ByBlock = 0xC1,
         ByColor = 0xC2,
         ByAci = 0xC3,
-        None = 0xC8,
     }
 
     public sealed class Color

@@ -14,21 +14,16 @@ using Autodesk.AutoCAD.Runtime;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum OpenMode { ForRead = 0, ForWrite = 1, ForNotify = 2 }
+    public enum OpenMode { ForRead = 0, ForWrite = 1 }
 
     public enum UnitsValue
     {
-        Undefined = 0, Inches = 1, Feet = 2, Miles = 3, Millimeters = 4, Centimeters = 5, Meters = 6, Kilometers = 7,
+        Millimeters = 4,
     }
 
     public enum LineWeight
     {
-        ByLayer = -1, ByBlock = -2, ByLineWeightDefault = -3,
-        LineWeight000 = 0, LineWeight005 = 5, LineWeight009 = 9, LineWeight013 = 13, LineWeight015 = 15,
-        LineWeight018 = 18, LineWeight020 = 20, LineWeight025 = 25, LineWeight030 = 30, LineWeight035 = 35,
-        LineWeight040 = 40, LineWeight050 = 50, LineWeight053 = 53, LineWeight060 = 60, LineWeight070 = 70,
-        LineWeight080 = 80, LineWeight090 = 90, LineWeight100 = 100, LineWeight106 = 106, LineWeight120 = 120,
-        LineWeight140 = 140, LineWeight158 = 158, LineWeight200 = 200, LineWeight211 = 211,
+        ByLayer = -1, ByLineWeightDefault = -3,
     }
 
     /// <summary>A database handle; ToString gives its value as upper-case hex, e.g. "1A".</summary>
@@ -39,8 +34,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Equals(Handle other) => Value == other.Value;
         public override bool Equals(object obj) => obj is Handle h && Equals(h);
         public override int GetHashCode() => Value.GetHashCode();
-        public static bool operator ==(Handle a, Handle b) => a.Value == b.Value;
-        public static bool operator !=(Handle a, Handle b) => a.Value != b.Value;
         public override string ToString() => Value.ToString("X");
     }
 
@@ -51,9 +44,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public static ObjectId Null => default(ObjectId);
         public bool IsNull => Target == null;
         public Handle Handle => Target?.Handle ?? default(Handle);
-        public Database Database => Target?.Database;
         public DBObject GetObject(OpenMode mode) => GetObject(mode, false, false);
-        public DBObject GetObject(OpenMode mode, bool openErased) => GetObject(mode, openErased, false);
         public DBObject GetObject(OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
         {
             if (Target == null) throw new Runtime.Exception(ErrorStatus.NullObjectId);
@@ -117,10 +108,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class ResultBuffer : IEnumerable<TypedValue>, IDisposable
     {
         private readonly List<TypedValue> values = new List<TypedValue>();
-        public ResultBuffer() { }
         public ResultBuffer(params TypedValue[] values) { this.values.AddRange(values); }
-        public void Add(TypedValue value) => values.Add(value);
-        public int Count => values.Count;
         public TypedValue[] AsArray() => values.ToArray();
         public IEnumerator<TypedValue> GetEnumerator() => values.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -135,8 +123,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public struct DBDictionaryEntry
     {
-        public DBDictionaryEntry(string key, ObjectId value) { Key = key; Value = value; }
-        public string Key { get; }
+        public DBDictionaryEntry(ObjectId value) { Value = value; }
         public ObjectId Value { get; }
     }
 
@@ -145,7 +132,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly List<KeyValuePair<string, DBObject>> entries = new List<KeyValuePair<string, DBObject>>();
         private int IndexOf(string key) => entries.FindIndex(e => string.Equals(e.Key, key, StringComparison.OrdinalIgnoreCase));
-        public int Count => entries.Count;
         public bool Contains(string entryName) => IndexOf(entryName) >= 0;
         public ObjectId GetAt(string entryName)
         {
@@ -162,7 +148,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return newValue.ObjectId;
         }
         public IEnumerator<DBDictionaryEntry> GetEnumerator() =>
-            entries.Select(e => new DBDictionaryEntry(e.Key, e.Value.ObjectId)).ToList().GetEnumerator();
+            entries.Select(e => new DBDictionaryEntry(e.Value.ObjectId)).ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         internal override IEnumerable<DBObject> OwnedObjects => entries.Select(e => e.Value);
     }
@@ -211,7 +197,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d Origin { get; set; }
         /// <summary>The referenced drawing's path for an external reference; empty otherwise.</summary>
         public string PathName { get; set; } = "";
-        public ObjectId LayoutId { get; internal set; }
 
         public ObjectId AppendEntity(Entity entity)
         {
@@ -240,14 +225,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public FontDescriptor(string typeFace, bool bold, bool italic, int characterSet, int pitchAndFamily)
         {
-            TypeFace = typeFace ?? ""; Bold = bold; Italic = italic; CharacterSet = characterSet; PitchAndFamily = pitchAndFamily;
+            TypeFace = typeFace ?? "";
         }
         /// <summary>The TrueType family name; empty for an SHX style.</summary>
         public string TypeFace { get; }
-        public bool Bold { get; }
-        public bool Italic { get; }
-        public int CharacterSet { get; }
-        public int PitchAndFamily { get; }
     }
 
     public class TextStyleTableRecord : SymbolTableRecord
@@ -334,8 +315,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             MaxPoint = new Point3d(Math.Max(MaxPoint.X, p.X), Math.Max(MaxPoint.Y, p.Y), Math.Max(MaxPoint.Z, p.Z));
         }
         public void AddExtents(Extents3d e) { AddPoint(e.MinPoint); AddPoint(e.MaxPoint); }
-        /// <summary>Replaces the box by the box around its eight transformed corners.</summary>
-        public void TransformBy(Matrix3d m) => this = Of(Corners().Select(p => p.TransformBy(m)));
         internal IEnumerable<Point3d> Corners()
         {
             for (int i = 0; i < 8; i++)
@@ -359,12 +338,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal Transaction() { }
         public DBObject GetObject(ObjectId id, OpenMode mode) => id.GetObject(mode, false, false);
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => id.GetObject(mode, openErased, false);
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) => id.GetObject(mode, openErased, forceOpenOnLockedLayer);
-        /// <summary>Nothing to do: objects join the database when appended or added.</summary>
-        public void AddNewlyCreatedDBObject(DBObject obj, bool add) { }
         public void Commit() { }
-        public void Abort() { }
         public void Dispose() { }
     }
 
@@ -393,7 +367,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             TextStyleTableId = Root(new TextStyleTable()).ObjectId;
             LinetypeTableId = Root(new LinetypeTable()).ObjectId;
             UcsTableId = Root(new UcsTable()).ObjectId;
-            ViewTableId = Root(new ViewTable()).ObjectId;
+            Root(new ViewTable());
             ViewportTableId = Root(new ViewportTable()).ObjectId;
             var nod = Root(new DBDictionary());
             NamedObjectsDictionaryId = nod.ObjectId;
@@ -405,7 +379,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Celtype = lt.Add(new LinetypeTableRecord { Name = "ByLayer" });
             lt.Add(new LinetypeTableRecord { Name = "Continuous" });
             Clayer = ((LayerTable)LayerTableId.Target).Add(new LayerTableRecord { Name = "0" });
-            Textstyle = ((TextStyleTable)TextStyleTableId.Target).Add(new TextStyleTableRecord { Name = "Standard", FileName = "txt" });
+            ((TextStyleTable)TextStyleTableId.Target).Add(new TextStyleTableRecord { Name = "Standard", FileName = "txt" });
             ((ViewportTable)ViewportTableId.Target).Add(new ViewportTableRecord
             {
                 Name = "*Active", CenterPoint = new Point2d(210, 148.5), Width = 420, Height = 297,
@@ -421,9 +395,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var btr = new BlockTableRecord { Name = blockName };
             BlockTable.Add(btr);
             var layout = new Layout { LayoutName = name, ModelType = model, BlockTableRecordId = btr.ObjectId };
-            var id = LayoutDictionary.SetAt(name, layout);
-            btr.LayoutId = id;
-            return id;
+            return LayoutDictionary.SetAt(name, layout);
         }
 
         /// <summary>Makes obj (and what it owns) part of this database, owned by owner.</summary>
@@ -446,14 +418,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId TextStyleTableId { get; }
         public ObjectId LinetypeTableId { get; }
         public ObjectId UcsTableId { get; }
-        public ObjectId ViewTableId { get; }
         public ObjectId ViewportTableId { get; }
         public ObjectId NamedObjectsDictionaryId { get; }
         public ObjectId LayoutDictionaryId { get; }
 
         // System variables kept in the drawing, with the values a new metric drawing has.
         public ObjectId Clayer { get; set; }
-        public ObjectId Textstyle { get; set; }
         public bool Mirrtext { get; set; }
         public double Angbase { get; set; }
         public bool Angdir { get; set; }
@@ -505,13 +475,9 @@ namespace Autodesk.AutoCAD.DatabaseServices.Filters
         private readonly Point2d[] points;
         public SpatialFilterDefinition(Point2dCollection points, Vector3d normal, double elevation, double frontClip, double backClip, bool enabled)
         {
-            this.points = points.ToArray(); Normal = normal; Elevation = elevation; FrontClip = frontClip; BackClip = backClip; Enabled = enabled;
+            this.points = points.ToArray(); Enabled = enabled;
         }
         public Point2dCollection GetPoints() => new Point2dCollection(points ?? new Point2d[0]);
-        public Vector3d Normal { get; }
-        public double Elevation { get; }
-        public double FrontClip { get; }
-        public double BackClip { get; }
         public bool Enabled { get; }
     }
 

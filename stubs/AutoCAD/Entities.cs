@@ -32,16 +32,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set => Color = Color.FromColorIndex(ColorMethod.ByAci, (short)value);
         }
         public string Linetype { get; set; } = "ByLayer";
-        public ObjectId LinetypeId
-        {
-            get => Lookup(Database?.LinetypeTableId, Linetype);
-            set => Linetype = ((SymbolTableRecord)value.GetObject(OpenMode.ForRead)).Name;
-        }
         public double LinetypeScale { get; set; } = 1;
         public LineWeight LineWeight { get; set; } = LineWeight.ByLayer;
         public bool Visible { get; set; } = true;
-        /// <summary>Name of the block that owns the entity; empty when it has no owner block.</summary>
-        public string BlockName => (OwnerId.Target as BlockTableRecord)?.Name ?? "";
 
         internal static ObjectId Lookup(ObjectId? tableId, string name)
         {
@@ -128,22 +121,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get => GetPointAtParameter(EndParam);
             set => throw new Runtime.Exception(ErrorStatus.NotApplicable, "EndPoint is derived");
         }
-        public virtual bool Closed
-        {
-            get => StartPoint == EndPoint;
-            set => throw new Runtime.Exception(ErrorStatus.NotApplicable, "Closed is derived");
-        }
         internal override IEnumerable<Point3d> ExtentPoints() => Sample(GetPointAtParameter, StartParam, EndParam, 128);
     }
 
     public class Line : Curve
     {
         private Point3d s, e;
-        public Line() { }
         public Line(Point3d pointer1, Point3d pointer2) { s = pointer1; e = pointer2; }
         public override Point3d StartPoint { get => s; set => s = value; }
         public override Point3d EndPoint { get => e; set => e = value; }
-        public override bool Closed { get => false; set { } }
+        public bool Closed => false;
         private double Length => s.DistanceTo(e);
         public override double EndParam => Length;
         public override Point3d GetPointAtParameter(double value) => Length == 0 ? s : s + (e - s) * (value / Length);
@@ -159,7 +146,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d Center { get; set; }
         public double Radius { get; set; }
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
-        public override bool Closed { get => true; set { } }
         public override Matrix3d Ecs => Matrix3d.PlaneToWorld(Normal);
         public override double EndParam => 2 * Math.PI;
         public override Point3d GetPointAtParameter(double value) =>
@@ -173,7 +159,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Arc : Curve
     {
-        public Arc() { }
         public Arc(Point3d center, double radius, double startAngle, double endAngle) : this(center, Vector3d.ZAxis, radius, startAngle, endAngle) { }
         public Arc(Point3d center, Vector3d normal, double radius, double startAngle, double endAngle)
         {
@@ -190,7 +175,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override Matrix3d Ecs => Matrix3d.PlaneToWorld(Normal);
         public override double StartParam => start;
         public override double EndParam => start + TotalAngle;
-        public override bool Closed { get => false; set { } }
         public override Point3d GetPointAtParameter(double value) =>
             Center + new Vector3d(Radius * Math.Cos(value), Radius * Math.Sin(value), 0).TransformBy(Ecs);
         public override void TransformBy(Matrix3d m)
@@ -210,7 +194,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// </summary>
     public class Ellipse : Curve
     {
-        public Ellipse() { }
         public Ellipse(Point3d center, Vector3d unitNormal, Vector3d majorAxis, double radiusRatio, double startAngle, double endAngle)
         {
             Center = center; Normal = unitNormal.GetNormal(); MajorAxis = majorAxis; RadiusRatio = radiusRatio;
@@ -228,7 +211,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private bool Full => Math.Abs(EndAngle - StartAngle) >= 2 * Math.PI - 1e-12 || Geo.Norm(EndAngle - StartAngle) < 1e-12;
         public override double StartParam => Geo.AngleToParam(StartAngle, RadiusRatio);
         public override double EndParam => StartParam + Geo.Sweep(StartParam, Geo.AngleToParam(EndAngle, RadiusRatio), Full);
-        public override bool Closed { get => Full; set { } }
         public override Matrix3d Ecs => Matrix3d.PlaneToWorld(Normal);
         public override Point3d GetPointAtParameter(double value) => Center + MajorAxis * Math.Cos(value) + MinorAxis * Math.Sin(value);
         public override void TransformBy(Matrix3d m)
@@ -253,7 +235,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Polyline() { }
         public Polyline(int vertices) { vs.Capacity = Math.Max(0, vertices); }
         private bool closed;
-        public override bool Closed { get => closed; set => closed = value; }
+        public bool Closed { get => closed; set => closed = value; }
         public double Elevation { get; set; }
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         public int NumberOfVertices => vs.Count;
@@ -380,13 +362,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public enum Poly2dType { SimplePoly = 0, FitCurvePoly = 1, QuadSplinePoly = 2, CubicSplinePoly = 3 }
-    public enum Poly3dType { SimplePoly = 0, QuadSplinePoly = 1, CubicSplinePoly = 2 }
+    public enum Poly2dType { SimplePoly = 0 }
+    public enum Poly3dType { SimplePoly = 0 }
 
     /// <summary>A vertex of a Polyline2d; Position is in the polyline's plane coordinates.</summary>
     public class Vertex2d : Entity
     {
-        public Vertex2d() { }
         public Vertex2d(Point3d position, double bulge, double startWidth, double endWidth)
         {
             Position = position; Bulge = bulge; StartWidth = startWidth; EndWidth = endWidth;
@@ -399,7 +380,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class PolylineVertex3d : Entity
     {
-        public PolylineVertex3d() { }
         public PolylineVertex3d(Point3d position) { Position = position; }
         public Point3d Position { get; set; }
         internal override IEnumerable<Point3d> ExtentPoints() => new[] { Position };
@@ -410,19 +390,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public abstract class VertexPolyline<TVertex> : Curve, IEnumerable<ObjectId> where TVertex : Entity
     {
         internal List<TVertex> Vertices = new List<TVertex>();
-        public ObjectId AppendVertex(TVertex vertex)
-        {
-            Vertices.Add(vertex);
-            if (Database != null) Database.Register(vertex, this);
-            return vertex.ObjectId;
-        }
         public IEnumerator<ObjectId> GetEnumerator() => Vertices.Select(v => v.ObjectId).ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         internal override IEnumerable<DBObject> OwnedObjects => Vertices;
         internal override void CloneParts() => Vertices = Vertices.Select(v => (TVertex)v.Clone()).ToList();
         internal abstract Point3d WorldAt(int i);
         private bool closed;
-        public override bool Closed { get => closed; set => closed = value; }
+        public bool Closed { get => closed; set => closed = value; }
         internal int Segs => Vertices.Count < 2 ? 0 : Closed ? Vertices.Count : Vertices.Count - 1;
         public override double EndParam => Segs;
         public override Point3d GetPointAtParameter(double value)
@@ -438,7 +412,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Polyline2d : VertexPolyline<Vertex2d>
     {
-        public Polyline2d() { }
         public Polyline2d(Poly2dType type, Point3dCollection vertices, double elevation, bool closed, double startWidth, double endWidth, DoubleCollection bulges)
         {
             PolyType = type; Elevation = elevation; Closed = closed;
@@ -473,7 +446,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Polyline3d : VertexPolyline<PolylineVertex3d>
     {
-        public Polyline3d() { }
         public Polyline3d(Poly3dType type, Point3dCollection vertices, bool closed)
         {
             PolyType = type; Closed = closed;
@@ -502,7 +474,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Spline : Curve
     {
         private int degree; private Point3d[] ctrl, fit; private double[] knots, weights;
-        public Spline() { degree = 1; ctrl = new Point3d[0]; knots = new double[0]; }
         public Spline(Point3dCollection fitPoints, int degree, double fitTolerance)
         {
             if (fitPoints.Count < 2) throw new Runtime.Exception(ErrorStatus.InvalidInput, "two fit points needed");
@@ -524,7 +495,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             degree = knots.Length - ctrl.Length - 1;
         }
         public int Degree => degree;
-        public override bool Closed { get => closedFlag || (ctrl.Length > 0 && StartPoint == EndPoint); set { } }
+        public bool Closed => closedFlag || (ctrl.Length > 0 && StartPoint == EndPoint);
         public bool HasFitData => fit != null;
         public int NumFitPoints => fit?.Length ?? 0;
         public Point3d GetFitPointAt(int index) => fit[index];
@@ -550,8 +521,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Solid : Entity
     {
         private Point3d[] pts = new Point3d[4];
-        public Solid() { }
-        public Solid(Point3d pointer1, Point3d pointer2, Point3d pointer3) : this(pointer1, pointer2, pointer3, pointer3) { }
         public Solid(Point3d pointer1, Point3d pointer2, Point3d pointer3, Point3d pointer4) { pts = new[] { pointer1, pointer2, pointer3, pointer4 }; }
         public Point3d GetPointAt(short index) => pts[index];
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
@@ -565,7 +534,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Face : Entity
     {
         private Point3d[] pts = new Point3d[4];
-        public Face() { }
         public Face(Point3d vertex0, Point3d vertex1, Point3d vertex2, Point3d vertex3) { pts = new[] { vertex0, vertex1, vertex2, vertex3 }; }
         public Point3d GetVertexAt(short vertexIndex) => pts[vertexIndex];
         internal override void CloneParts() => pts = (Point3d[])pts.Clone();
@@ -604,11 +572,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     [Flags]
     public enum HatchLoopTypes
     {
-        Default = 0, External = 1, Polyline = 2, Derived = 4, Textbox = 8, Outermost = 16, NotClosed = 32,
-        SelfIntersecting = 64, TextIsland = 128, Duplicate = 256,
+        External = 1, Polyline = 2, Outermost = 16,
     }
-    public enum HatchPatternType { UserDefined = 0, PreDefined = 1, CustomDefined = 2 }
-    public enum GradientPatternType { PreDefinedGradient = 0, UserDefinedGradient = 1 }
+    public enum HatchPatternType { PreDefined = 1 }
+    public enum GradientPatternType { PreDefinedGradient = 0 }
 
     public class BulgeVertex
     {
@@ -710,8 +677,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum AttachmentPoint
     {
         BaseLeft = 0,
-        TopLeft = 1, TopCenter = 2, TopRight = 3, MiddleLeft = 4, MiddleCenter = 5, MiddleRight = 6,
-        BottomLeft = 7, BottomCenter = 8, BottomRight = 9,
+        TopLeft = 1,
         BaseCenter = 10, BaseRight = 11, BaseAlign = 12, BaseMid = 13, BaseFit = 14,
     }
 
@@ -758,11 +724,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsMirroredInX { get; set; }
         public bool IsMirroredInY { get; set; }
         public string TextStyleName { get; set; } = "Standard";
-        public ObjectId TextStyleId
-        {
-            get => Lookup(Database?.TextStyleTableId, TextStyleName);
-            set => TextStyleName = ((SymbolTableRecord)value.GetObject(OpenMode.ForRead)).Name;
-        }
         public override Matrix3d Ecs => Matrix3d.PlaneToWorld(Normal);
 
         internal static double TextWidth(string s, double height, double widthFactor) =>
@@ -825,17 +786,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public AttachmentPoint Attachment { get; set; } = AttachmentPoint.TopLeft;
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         public string TextStyleName { get; set; } = "Standard";
-        public ObjectId TextStyleId
-        {
-            get => Lookup(Database?.TextStyleTableId, TextStyleName);
-            set => TextStyleName = ((SymbolTableRecord)value.GetObject(OpenMode.ForRead)).Name;
-        }
         public override Matrix3d Ecs => Matrix3d.PlaneToWorld(Normal);
         public Vector3d Direction => new Vector3d(Math.Cos(Rotation), Math.Sin(Rotation), 0).TransformBy(Ecs);
         public string Text => string.Join("\r\n", Lines());
         public double LineSpacingDistance => TextHeight * LineSpacingFactor * 5 / 3;
         public double ActualHeight => Lines().Length == 0 ? 0 : TextHeight + (Lines().Length - 1) * LineSpacingDistance;
-        public double ActualWidth => Lines().Select(l => DBText.TextWidth(l, TextHeight, 1)).DefaultIfEmpty(0).Max();
 
         /// <summary>The plain lines: \P and line breaks split lines, formatting codes are dropped.</summary>
         internal string[] Lines()
@@ -1038,22 +993,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>Linear dimension parallel to the line from XLine1Point to XLine2Point.</summary>
     public class AlignedDimension : RotatedDimension
     {
-        public AlignedDimension() { }
-        public AlignedDimension(Point3d line1Point, Point3d line2Point, Point3d dimensionLinePoint, string dimensionText)
-            : base(0, line1Point, line2Point, dimensionLinePoint, dimensionText) { }
         internal override Vector3d Dir => (XLine2Point - XLine1Point).IsZeroLength() ? Vector3d.XAxis : (XLine2Point - XLine1Point).GetNormal();
     }
 
     public class RadialDimension : Dimension
     {
-        public RadialDimension() { }
-        public RadialDimension(Point3d center, Point3d chordPoint, double leaderLength, string dimensionText)
-        {
-            Center = center; ChordPoint = chordPoint; LeaderLength = leaderLength; DimensionText = dimensionText ?? "";
-        }
         public Point3d Center { get; set; }
         public Point3d ChordPoint { get; set; }
-        public double LeaderLength { get; set; }
         internal override string Prefix => "R";
         public override double Measurement => Center.DistanceTo(ChordPoint);
         internal override IEnumerable<Entity> Graphics() => new Entity[] { L(Center, ChordPoint) };
@@ -1063,14 +1009,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class DiametricDimension : Dimension
     {
-        public DiametricDimension() { }
-        public DiametricDimension(Point3d chordPoint, Point3d farChordPoint, double leaderLength, string dimensionText)
-        {
-            ChordPoint = chordPoint; FarChordPoint = farChordPoint; LeaderLength = leaderLength; DimensionText = dimensionText ?? "";
-        }
         public Point3d ChordPoint { get; set; }
         public Point3d FarChordPoint { get; set; }
-        public double LeaderLength { get; set; }
         internal override string Prefix => "Ø";
         public override double Measurement => ChordPoint.DistanceTo(FarChordPoint);
         internal override IEnumerable<Entity> Graphics() => new Entity[] { L(ChordPoint, FarChordPoint) };
@@ -1081,16 +1021,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>Jogged radius: drawn from ChordPoint through JogPoint to OverrideCenter.</summary>
     public class RadialDimensionLarge : Dimension
     {
-        public RadialDimensionLarge() { }
-        public RadialDimensionLarge(Point3d center, Point3d chordPoint, Point3d overrideCenter, Point3d jogPoint, double jogAngle, string dimensionText)
-        {
-            Center = center; ChordPoint = chordPoint; OverrideCenter = overrideCenter; JogPoint = jogPoint; JogAngle = jogAngle; DimensionText = dimensionText ?? "";
-        }
         public Point3d Center { get; set; }
         public Point3d ChordPoint { get; set; }
         public Point3d OverrideCenter { get; set; }
         public Point3d JogPoint { get; set; }
-        public double JogAngle { get; set; }
         internal override string Prefix => "R";
         public override double Measurement => Center.DistanceTo(ChordPoint);
         internal override IEnumerable<Entity> Graphics() => new Entity[] { L(ChordPoint, JogPoint), L(JogPoint, OverrideCenter) };
@@ -1104,11 +1038,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>Arc length between the rays from Center through XLine1Point and XLine2Point, drawn through ArcPoint.</summary>
     public class ArcDimension : Dimension
     {
-        public ArcDimension() { }
-        public ArcDimension(Point3d center, Point3d xLine1Point, Point3d xLine2Point, Point3d arcPoint, string dimensionText)
-        {
-            Center = center; XLine1Point = xLine1Point; XLine2Point = xLine2Point; ArcPoint = arcPoint; DimensionText = dimensionText ?? "";
-        }
         public Point3d Center { get; set; }
         public Point3d XLine1Point { get; set; }
         public Point3d XLine2Point { get; set; }
@@ -1136,11 +1065,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>Angle between two lines, drawn as an arc through ArcPoint about their crossing.</summary>
     public class LineAngularDimension2 : Dimension
     {
-        public LineAngularDimension2() { }
-        public LineAngularDimension2(Point3d xLine1Start, Point3d xLine1End, Point3d xLine2Start, Point3d xLine2End, Point3d arcPoint, string dimensionText)
-        {
-            XLine1Start = xLine1Start; XLine1End = xLine1End; XLine2Start = xLine2Start; XLine2End = xLine2End; ArcPoint = arcPoint; DimensionText = dimensionText ?? "";
-        }
         public Point3d XLine1Start { get; set; }
         public Point3d XLine1End { get; set; }
         public Point3d XLine2Start { get; set; }
@@ -1184,11 +1108,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>The X (UsingXAxis) or Y coordinate of DefiningPoint relative to Origin, led out to LeaderEndPoint.</summary>
     public class OrdinateDimension : Dimension
     {
-        public OrdinateDimension() { }
-        public OrdinateDimension(bool useXAxis, Point3d definingPoint, Point3d leaderEndPoint, string dimensionText)
-        {
-            UsingXAxis = useXAxis; DefiningPoint = definingPoint; LeaderEndPoint = leaderEndPoint; DimensionText = dimensionText ?? "";
-        }
         public bool UsingXAxis { get; set; }
         public Point3d Origin { get; set; }
         public Point3d DefiningPoint { get; set; }
@@ -1205,9 +1124,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Leader : Curve
     {
         private List<Point3d> pts = new List<Point3d>();
-        public int NumVertices => pts.Count;
         public bool AppendVertex(Point3d vertex) { pts.Add(vertex); return true; }
-        public Point3d VertexAt(int index) => pts[index];
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         internal override void CloneParts() => pts = new List<Point3d>(pts);
         public override double EndParam => Math.Max(0, pts.Count - 1);
@@ -1252,11 +1169,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public enum MlineJustification { Top = 0, Zero = 1, Bottom = 2 }
+    public enum MlineJustification { Top = 0, Zero = 1 }
 
     /// <summary>
     /// A multiline of the plain two-line style: lines at +0.5 and -0.5 × Scale from the
-    /// vertices' path for Zero justification, at 0 and -1 for Top, at +1 and 0 for Bottom
+    /// vertices' path for Zero justification, at 0 and -1 for Top, at +1 and 0 for any other value
     /// (positive to the left of the path).
     /// </summary>
     public class Mline : Entity
@@ -1266,10 +1183,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Scale { get; set; } = 1;
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         public bool IsClosed { get; set; }
-        public bool SupressStartCaps { get; set; }
-        public bool SupressEndCaps { get; set; }
-        public int NumberOfVertices => pts.Count;
-        public Point3d VertexAt(int index) => pts[index];
         public void AppendSegment(Point3d newVertex) => pts.Add(newVertex);
         internal override void CloneParts() => pts = new List<Point3d>(pts);
         private double[] Offsets => Justification == MlineJustification.Top ? new[] { 0.0, -1.0 }

@@ -13,12 +13,10 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2d(double x, double y) { X = x; Y = y; }
         public double X { get; }
         public double Y { get; }
-        public static Point2d Origin => new Point2d(0, 0);
         public double GetDistanceTo(Point2d p) => (p - this).Length;
         public Point2d TransformBy(Matrix3d m) { var p = new Point3d(X, Y, 0).TransformBy(m); return new Point2d(p.X, p.Y); }
         public static Vector2d operator -(Point2d a, Point2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
         public static Point2d operator +(Point2d a, Vector2d v) => new Point2d(a.X + v.X, a.Y + v.Y);
-        public static Point2d operator -(Point2d a, Vector2d v) => new Point2d(a.X - v.X, a.Y - v.Y);
         public static bool operator ==(Point2d a, Point2d b) => a.Equals(b);
         public static bool operator !=(Point2d a, Point2d b) => !a.Equals(b);
         public bool Equals(Point2d o) => X == o.X && Y == o.Y;
@@ -36,10 +34,7 @@ namespace Autodesk.AutoCAD.Geometry
         /// <summary>Direction from +X, in [0, 2π).</summary>
         public double Angle => Geo.Norm(Math.Atan2(Y, X));
         public Vector2d GetNormal() { var l = Length; return l == 0 ? this : new Vector2d(X / l, Y / l); }
-        public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
-        public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
         public static Vector2d operator *(Vector2d a, double s) => new Vector2d(a.X * s, a.Y * s);
-        public static Vector2d operator *(double s, Vector2d a) => a * s;
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0},{1})", X, Y);
     }
 
@@ -116,13 +111,9 @@ namespace Autodesk.AutoCAD.Geometry
             return new Vector3d(a[0] * X + a[1] * Y + a[2] * Z, a[4] * X + a[5] * Y + a[6] * Z, a[8] * X + a[9] * Y + a[10] * Z);
         }
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-        public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Vector3d operator -(Vector3d a) => a * -1;
         public static Vector3d operator *(Vector3d a, double s) => new Vector3d(a.X * s, a.Y * s, a.Z * s);
-        public static Vector3d operator *(double s, Vector3d a) => a * s;
         public static Vector3d operator /(Vector3d a, double s) => new Vector3d(a.X / s, a.Y / s, a.Z / s);
-        public static bool operator ==(Vector3d a, Vector3d b) => a.Equals(b);
-        public static bool operator !=(Vector3d a, Vector3d b) => !a.Equals(b);
         public bool Equals(Vector3d o) => X == o.X && Y == o.Y && Z == o.Z;
         public override bool Equals(object o) => o is Vector3d v && Equals(v);
         public override int GetHashCode() => (X.GetHashCode() * 397 ^ Y.GetHashCode()) * 397 ^ Z.GetHashCode();
@@ -204,11 +195,6 @@ namespace Autodesk.AutoCAD.Geometry
         public static Matrix3d Displacement(Vector3d v) =>
             new Matrix3d(new double[] { 1, 0, 0, v.X, 0, 1, 0, v.Y, 0, 0, 1, v.Z, 0, 0, 0, 1 });
 
-        public static Matrix3d Scaling(double factor, Point3d center) =>
-            Displacement(center.GetAsVector()) *
-            new Matrix3d(new double[] { factor, 0, 0, 0, 0, factor, 0, 0, 0, 0, factor, 0, 0, 0, 0, 1 }) *
-            Displacement(-center.GetAsVector());
-
         /// <summary>Right-handed rotation by angle about axis through center (Rodrigues).</summary>
         public static Matrix3d Rotation(double angle, Vector3d axis, Point3d center)
         {
@@ -250,7 +236,6 @@ namespace Autodesk.AutoCAD.Geometry
     public class Point2dCollection : List<Point2d>
     {
         public Point2dCollection() { }
-        public Point2dCollection(int capacity) : base(capacity) { }
         public Point2dCollection(IEnumerable<Point2d> points) : base(points) { }
     }
 
@@ -269,7 +254,6 @@ namespace Autodesk.AutoCAD.Geometry
     public class IntegerCollection : List<int>
     {
         public IntegerCollection() { }
-        public IntegerCollection(IEnumerable<int> values) : base(values) { }
     }
 
     public class Curve2dCollection : List<Curve2d>
@@ -325,7 +309,6 @@ namespace Autodesk.AutoCAD.Geometry
     /// </summary>
     public class CircularArc2d : Curve2d
     {
-        public CircularArc2d(Point2d center, double radius) : this(center, radius, 0, 2 * Math.PI, false) { }
         public CircularArc2d(Point2d center, double radius, double startAngle, double endAngle, bool isClockWise)
         {
             Center = center; Radius = radius; StartAngle = startAngle; EndAngle = endAngle; IsClockWise = isClockWise;
@@ -495,8 +478,6 @@ namespace Autodesk.AutoCAD.Geometry
         /// <summary>The ellipse parameter of the point at the given angle from the major axis.</summary>
         public static double AngleToParam(double angle, double ratio) =>
             Math.Atan2(Math.Sin(angle), ratio * Math.Cos(angle)) + 2 * Math.PI * Math.Floor((angle + Math.PI) / (2 * Math.PI));
-        public static double ParamToAngle(double param, double ratio) =>
-            Math.Atan2(ratio * Math.Sin(param), Math.Cos(param)) + 2 * Math.PI * Math.Floor((param + Math.PI) / (2 * Math.PI));
     }
 
     internal static class Nurbs

@@ -6,9 +6,7 @@ namespace Autodesk.AutoCAD.Runtime
 {
     public enum ErrorStatus
     {
-        OK = 0,
         NullObjectId,
-        WasErased,
         NotInDatabase,
         AlreadyInDb,
         KeyNotFound,
@@ -19,7 +17,6 @@ namespace Autodesk.AutoCAD.Runtime
         InvalidExtents,
         NotApplicable,
         NoDatabase,
-        NotImplementedYet,
     }
 
     public class Exception : System.Exception
@@ -28,9 +25,7 @@ namespace Autodesk.AutoCAD.Runtime
         public Exception(ErrorStatus errorStatus, string message)
             : base(message == null ? errorStatus.ToString() : errorStatus + ": " + message)
         {
-            ErrorStatus = errorStatus;
         }
-        public ErrorStatus ErrorStatus { get; }
     }
 
     /// <summary>Marks a method as the command GlobalName; the host runs it by that name.</summary>
