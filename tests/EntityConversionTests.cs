@@ -258,6 +258,30 @@ namespace Tests
         }
 
         [Fact]
+        public void EachHatchKeepsItsOwnBoundaryBlock()
+        {
+            Point2dCollection Square(double x, double size) => new Point2dCollection(new[] { new Point2d(x, 0), new Point2d(x + size, 0), new Point2d(x + size, size), new Point2d(x, size), new Point2d(x, 0) });
+            var holed = new Hatch();
+            string first = Add(holed);
+            holed.AppendLoop(HatchLoopTypes.Outermost, Square(0, 10), new DoubleCollection(new double[5]));
+            holed.AppendLoop(HatchLoopTypes.Polyline, Square(2, 4), new DoubleCollection(new double[5]));
+            var plain = new Hatch();
+            string second = Add(plain);
+            plain.AppendLoop(HatchLoopTypes.Outermost, Square(20, 5), new DoubleCollection(new double[5]));
+
+            var json = RunModel();
+            var blocks = Read(CV.blockInfo.FullName);
+
+            foreach (var (h, xs) in new[] { (first, new[] { 0.0, 2.0 }), (second, new[] { 20.0 }) })
+            {
+                var reference = ByHandle(json["CEB"], h);
+                Assert.Equal(h, (string)reference["BH"]);
+                Assert.Equal(h, (string)reference["N"]);
+                Assert.Equal(xs, blocks[h]["Entities"]["CEPL"].Select(p => (double)p["VS"][0]["SP"]["X"]));
+            }
+        }
+
+        [Fact]
         public void PaperLayoutWritesPaperFolderWithItsViewports()
         {
             var layout = (Layout)LayoutManager.Current.GetLayoutId("Layout1").GetObject(OpenMode.ForRead);

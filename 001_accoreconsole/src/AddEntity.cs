@@ -1218,9 +1218,9 @@ namespace accoreconsole
                     blockEntityList.CadEntityBySpline.AddRange(curvesSpline);
                     // The first block stored under a handle wins; later conversions of the same
                     // handle reuse it.
-                    if (!blockDic.ContainsKey(hatch.Handle.ToString()))
+                    if (!blockDic.ContainsKey(entsource.Handle.ToString()))
                     {
-                        blockDic.Add(hatch.Handle.ToString(), new CadBlock() { Name = hatch.Handle.ToString(), Entities = blockEntityList });
+                        blockDic.Add(entsource.Handle.ToString(), new CadBlock() { Name = entsource.Handle.ToString(), Entities = blockEntityList });
                     }
                     CadEntityByBlockReference cadEntityByBlockReference = new CadEntityByBlockReference();
                     if (!Tools.CommonVariables.RevitIds.Contains(REVITID))
@@ -1239,7 +1239,7 @@ namespace accoreconsole
                         BlockHandle = entsource.Handle.ToString(),
                         DexId = entsource.Handle.Value,
                         Layer = entsource.Layer,
-                        OwnerHandle = ((Entity)hatch).OwnerId.Handle.ToString(),
+                        OwnerHandle = entsource.OwnerId.Handle.ToString(),
                         Type = "INSERT",
                         IsInsertBlock = extraAttributes.IsInsertBlock,
                         Visible = hatch.Visible,
