@@ -47,7 +47,7 @@ namespace Tests
             using (var zip = new ZipFile(Path.Combine(AppConfig.AppPath, "Cache", "plan.zip")))
             {
                 ZipEntry[] entries = zip.Cast<ZipEntry>().ToArray();
-                Assert.Contains(entries, e => e.Name.EndsWith("root.json"));
+                Assert.Contains(entries, e => e.Name.Replace('\\', '/') == "plan/root.json");
                 ZipEntry info = entries.Single(e => e.Name.EndsWith("convertInfo.json"));
                 var bytes = new MemoryStream();
                 zip.GetInputStream(info).CopyTo(bytes);

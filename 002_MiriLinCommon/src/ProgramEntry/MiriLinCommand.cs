@@ -47,7 +47,7 @@ namespace MiriLin.ProgramEntry
         {
             Document document = Application.DocumentManager.MdiActiveDocument;
             string dwgName = Path.GetFileNameWithoutExtension(document.Name);
-            string outPath = Path.Combine(AppConfig.AppPath, AppConfig.RunSetUp["TransCodePath"], dwgName);
+            string outPath = Path.Combine(AppConfig.AppPath, AppConfig.RunSetUp["TransCodePath"]) + "\\" + dwgName;
             try
             {
                 // A failed conversion has already written its errorLog.error into outPath.
