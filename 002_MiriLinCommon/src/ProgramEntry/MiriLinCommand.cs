@@ -59,8 +59,9 @@ namespace MiriLin.ProgramEntry
                 AppCommon.WriteSoftwareJson("AutoCAD", document.Name, Application.Version.ToString(), outPath + "\\", dwgFile.Exists ? dwgFile.Length : 0);
                 string cachePath = Path.Combine(AppConfig.AppPath, AppConfig.RunSetUp["CachePath"]);
                 Directory.CreateDirectory(cachePath);
-                AppCommon.CreateZipFile(outPath, Path.Combine(cachePath, dwgName + ".zip"));
-                document.Editor.WriteMessage("\n" + Path.Combine(cachePath, dwgName + ".zip"));
+                string zipPath = Path.Combine(cachePath, dwgName + ".zip");
+                AppCommon.CreateZipFile(outPath, zipPath);
+                document.Editor.WriteMessage("\n" + zipPath);
             }
             catch (System.Exception ex)
             {
