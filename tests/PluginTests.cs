@@ -4,6 +4,7 @@ using ICSharpCode.SharpZipLib.Zip;
 using MiriLin.Common;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -56,6 +57,30 @@ namespace Tests
                 Assert.Equal("dwg", (string)convertInfo["suffix"]);
                 Assert.Equal(AppConfig.VersionInfo["version"], (string)convertInfo["pluginVersion"]);
             }
+        }
+
+        [Fact]
+        public void AButtonClickedWithNoDrawingOpenRunsNothing()
+        {
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument = null;
+            RibbonButton export = ComponentManager.Ribbon.Tabs.Single().Panels.Single().Source.Items.Cast<RibbonButton>().First(b => b.Id == "UploadApp");
+
+            Assert.Null(Record.Exception(() => export.CommandHandler.Execute(export)));
+        }
+
+        [Fact]
+        public void TextWrittenFromTheStartReplacesTheFile()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "txt-" + Guid.NewGuid().ToString("N") + ".txt");
+            TextHelp.WriterText(file, "a longer first text", false);
+            TextHelp.WriterText(file, "short", false);
+            Assert.Equal("short", File.ReadAllText(file));
+            TextHelp.WriterText(file, new[] { "one", "two", "three" }, false);
+            TextHelp.WriterText(file, new[] { "four" }, false);
+            Assert.Equal("four" + Environment.NewLine, File.ReadAllText(file));
+            TextHelp.WriteLog(new List<string> { "first and longer" });
+            TextHelp.WriteLog(new List<string> { "second" });
+            Assert.Equal("second" + Environment.NewLine, File.ReadAllText(Path.Combine(Directory.GetCurrentDirectory(), "log.txt")));
         }
 
         [Fact]

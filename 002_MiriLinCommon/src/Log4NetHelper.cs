@@ -19,7 +19,7 @@ namespace MiriLin.Common
         private static bool Islog = true;
         /// <summary>
         /// Sets up the logger only once. Later calls only switch logging on or off. Returns false
-        /// if setup threw. The config must define a RollingFileAppender named "LogFileAppender".
+        /// if setup threw; the next call then sets up again. The config must define a RollingFileAppender named "LogFileAppender".
         /// Otherwise fileAppender stays null and setup fails.
         /// </summary>
         public static bool InitLog4netConfigPathAndFileName(string log4netConfigPath, string fileName, string logFileName, string logFilePathBase, bool isLog = true)
@@ -73,10 +73,12 @@ namespace MiriLin.Common
             catch (Autodesk.AutoCAD.Runtime.Exception exception)
             {
                 Log4NetHelper.Error(string.Format("Message: {0}", exception));
+                log = null;
             }
             catch (Exception exception)
             {
                 Log4NetHelper.Error(string.Format("Message: {0}", exception));
+                log = null;
             }
             return false;
         }

@@ -19,7 +19,7 @@ namespace MiriLin.Common
         }
         /// <summary>
         /// The button's CommandParameter text is queued on the active document's command line with
-        /// echo off. It needs a trailing space or newline to run.
+        /// echo off. It needs a trailing space or newline to run. With no drawing open nothing runs.
         /// </summary>
         public void Execute(object parameter)
         {
@@ -27,7 +27,7 @@ namespace MiriLin.Common
             if (btn != null && btn.CommandParameter != null)
             {
                 // 执行按钮对应的命令
-                Application.DocumentManager.MdiActiveDocument.SendStringToExecute
+                Application.DocumentManager.MdiActiveDocument?.SendStringToExecute
                 (btn.CommandParameter.ToString(), true, false, false);
             }
         }

@@ -75,9 +75,8 @@ namespace MiriLin.Common
         /// <param name="list"></param>
         public static void WriterText(string txtpath, string[] list, bool isEnd = true)
         {
-            // OpenOrCreate does not truncate. With isEnd false, writing starts at the beginning
-            // and overwrites, leaving any longer old content after the new text.
-            using (FileStream fs = new FileStream(txtpath, FileMode.OpenOrCreate))
+            // With isEnd false the file is truncated, so the new text replaces the old.
+            using (FileStream fs = new FileStream(txtpath, isEnd ? FileMode.OpenOrCreate : FileMode.Create))
             {
                 if (isEnd)
                 {
@@ -99,9 +98,9 @@ namespace MiriLin.Common
         /// <param name="txtpath"></param>
         public static void WriterText(string txtpath, string str, bool isEnd = true)
         {
-            // Same rules as the list overload: appends by default, and with isEnd false old text
-            // past the new text remains.
-            using (FileStream fs = new FileStream(txtpath, FileMode.OpenOrCreate))
+            // Same rules as the list overload: appends by default, and with isEnd false the new
+            // text replaces the old.
+            using (FileStream fs = new FileStream(txtpath, isEnd ? FileMode.OpenOrCreate : FileMode.Create))
             {
                 if (isEnd)
                 {
@@ -120,10 +119,9 @@ namespace MiriLin.Common
         /// <param name="list"></param>
         public static void WriteLog(List<string> list)
         {
-            // The path is relative to the process's current directory. Writes from the start of
-            // log.txt without truncating, so new lines overwrite old ones and a longer old tail
-            // remains.
-            using (FileStream fs = new FileStream(Path.Combine(System.IO.Directory.GetCurrentDirectory(), "log.txt"), FileMode.OpenOrCreate))
+            // The path is relative to the process's current directory. log.txt is truncated, so
+            // it holds only these lines.
+            using (FileStream fs = new FileStream(Path.Combine(System.IO.Directory.GetCurrentDirectory(), "log.txt"), FileMode.Create))
             {
                 using (StreamWriter sw = new StreamWriter(fs, Encoding.Default))
                 {
