@@ -103,6 +103,18 @@ namespace Tests
         }
 
         [Fact]
+        public void RewritingAFileLeavesOnlyTheNewContent()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "rw-" + Guid.NewGuid().ToString("N") + ".json");
+            FileHelp.FileWriteLine("{\"Handles\":[1,2,3]}", file);
+            FileHelp.FileWriteLine("{}", file);
+            Assert.Equal("{}", File.ReadAllText(file));
+            FileHelp.FileWriteLineByBinaryWriter(new byte[] { 1, 2, 3 }, file);
+            FileHelp.FileWriteLineByBinaryWriter(new byte[] { 9 }, file);
+            Assert.Equal(new byte[] { 9 }, File.ReadAllBytes(file));
+        }
+
+        [Fact]
         public void AFailedConversionLeavesErrorLogWithCode2()
         {
             Database db = new Database();

@@ -282,6 +282,72 @@ namespace Tests
         }
 
         [Fact]
+        public void HatchBoundaryPathTagsTheHoleAndWritesArcsAndSplines()
+        {
+            var holed = new Hatch();
+            string h = Add(holed);
+            // Counter-clockwise outline whose right side is a half circle (bulge 1) about (10,5), and a clockwise hole.
+            holed.AppendLoop(HatchLoopTypes.Outermost, new Point2dCollection(new[] { new Point2d(0, 0), new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10) }), new DoubleCollection(new[] { 0, 1.0, 0, 0 }));
+            holed.AppendLoop(HatchLoopTypes.Polyline, new Point2dCollection(new[] { new Point2d(2, 2), new Point2d(2, 4), new Point2d(4, 4), new Point2d(4, 2) }), new DoubleCollection(new double[4]));
+            var curved = new Hatch();
+            string c = Add(curved);
+            var spline = new NurbCurve2d(2, new Point2dCollection(new[] { new Point2d(10, 0), new Point2d(10, 10), new Point2d(0, 10), new Point2d(0, 0) }), new DoubleCollection(new[] { 0, 0, 0, 0.5, 1, 1, 1.0 }));
+            curved.AppendLoop(HatchLoopTypes.External, new Curve2dCollection { new LineSegment2d(new Point2d(0, 0), new Point2d(10, 0)), spline }, new IntegerCollection { 1, 4 });
+
+            var hatches = RunModel()["CEH"];
+
+            string path = (string)ByHandle(hatches, h)["BoundaryData"];
+            Assert.StartsWith(" N M0.00,0.00 ", path);
+            Assert.Contains(" H M2.00,2.00 ", path);
+            Assert.Contains("R10.00,5.00,5,", path);
+            Assert.Contains("S10.00,10.00,0.00,10.00,0.00,0.00", (string)ByHandle(hatches, c)["BoundaryData"]);
+        }
+
+        [Fact]
+        public void AxisLabelBlocksMeetTheirLinesAndATickKeepsTheAxisDirection()
+        {
+            const string layer = "轴网-轴号";
+            AddLayer(layer, false, false);
+            var bubble = new BlockTableRecord { Name = "Bubble" };
+            ((BlockTable)db.BlockTableId.GetObject(OpenMode.ForWrite)).Add(bubble);
+            // The circle stands on the insertion point, where the axis line meets it.
+            Add(new Circle(new Point3d(0, 400, 0), Vector3d.ZAxis, 400), "0", bubble);
+            var number = new AttributeDefinition { Tag = "NO", Height = 300, Position = new Point3d(0, 400, 0) };
+            Add(number, "0", bubble);
+            foreach (var (id, at, rotation) in new[] { ("1", new Point3d(0, 9000, 0), 0.0), ("1", Point3d.Origin, Math.PI),
+                ("A", new Point3d(-3000, 4000, 0), Math.PI / 2), ("A", new Point3d(3000, 4000, 0), -Math.PI / 2) })
+            {
+                var br = new BlockReference(at, bubble.ObjectId) { Rotation = rotation };
+                Add(br, layer);
+                var att = new AttributeReference();
+                att.SetAttributeFromBlock(number, br.BlockTransform);
+                att.TextString = id;
+                br.AttributeCollection.AppendAttribute(att);
+            }
+            Add(new Line(Point3d.Origin, new Point3d(0, 9000, 0)), layer);
+            Add(new Line(new Point3d(-3000, 4000, 0), new Point3d(3000, 4000, 0)), layer);
+            // A short tick below the right circle is axis A's last segment.
+            Add(new Line(new Point3d(3400, 3600, 0), new Point3d(3400, 3500, 0)), layer);
+
+            gen.GetLayerAxialGrid(db);
+
+            JToken crossing = JObject.FromObject(CV.jsonData["AxialGrid"])["Axes"]["A"]["Intersections"]["1"]["Point"];
+            Assert.Equal(0.0, (double)crossing["X"]);
+            Assert.Equal(4000.0, (double)crossing["Y"]);
+        }
+
+        [Fact]
+        public void ActiveUcsMapsUcsPointsToWorld()
+        {
+            var ucs = new UcsTableRecord { Name = "*Active*", Origin = new Point3d(100, 0, 0), XAxis = Vector3d.YAxis, YAxis = new Vector3d(-1, 0, 0) };
+            ((UcsTable)db.UcsTableId.GetObject(OpenMode.ForWrite)).Add(ucs);
+
+            Point3d p = new Point3d(1, 2, 3).TransformBy(accoreconsole.Tools.GetCurrentUcsFromSideDatabase(db));
+
+            Assert.Equal(new[] { 98.0, 1, 3 }, new[] { p.X, p.Y, p.Z });
+        }
+
+        [Fact]
         public void PaperLayoutWritesPaperFolderWithItsViewports()
         {
             var layout = (Layout)LayoutManager.Current.GetLayoutId("Layout1").GetObject(OpenMode.ForRead);

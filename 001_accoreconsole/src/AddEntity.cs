@@ -776,7 +776,7 @@ namespace accoreconsole
                 StartParam = ent.StartParam,
                 EndParam = ent.EndParam,
                 Angle = rotationAngle,
-                Normal = new Point(ent.Normal.X, ent.Normal.Y, 1, 1),
+                Normal = new Point(ent.Normal.X, ent.Normal.Y, ent.Normal.Z, Tools.CommonVariables.ReservedDigits),
                 MajorAxis = new Point(ent.MajorAxis.X, ent.MajorAxis.Y, ent.MajorAxis.Z, Tools.CommonVariables.ReservedDigits),
                 MinorAxis = new Point(ent.MinorAxis.X, ent.MinorAxis.Y, ent.MinorAxis.Z, Tools.CommonVariables.ReservedDigits),
                 Center = new Point(ent.Center.X, ent.Center.Y, ent.Center.Z, Tools.CommonVariables.ReservedDigits),
@@ -917,7 +917,7 @@ namespace accoreconsole
 
         #region 图案填充
         /// <summary>
-        /// Every vertex gets start and end width 1, which later shows up as the segment widths.
+        /// Every vertex gets start and end width 0, so the outline is drawn as a plain line.
         /// Closed is not set here. Any failure returns null, and the caller must dispose the
         /// result.
         /// </summary>
@@ -930,7 +930,7 @@ namespace accoreconsole
                 for (int i = 0; i < bulges.Count; i++)
                 {
                     var v = bulges[i];
-                    pline.AddVertexAt(i, v.Vertex, v.Bulge, 1, 1);
+                    pline.AddVertexAt(i, v.Vertex, v.Bulge, 0, 0);
                     bulgeSum += v.Bulge;
                 }
                 return pline;
@@ -1011,8 +1011,9 @@ namespace accoreconsole
                     catch (Exception ex)
                     {
                         Console.WriteLine(ex.ToString());
-                        // If evaluation fails, the source hatch is used from here on and
-                        // BoundaryData is later written as "".
+                        // If evaluation fails, the copy is released, the source hatch is used
+                        // from here on and BoundaryData is later written as "".
+                        hatch.Dispose();
                         hatch = (Autodesk.AutoCAD.DatabaseServices.Hatch)entsource;
                         isError = true;
                     }
@@ -1060,10 +1061,10 @@ namespace accoreconsole
                             if (bulges != null && bulges.Count > 0)
                             {
                                 Point2d startPoint = bulges[0].Vertex;
-                                // A polyline loop is tagged N when IsClockwise holds or an earlier
-                                // loop already wrote text. Otherwise it is tagged H.
-                                if (IsClockwise(bulges) || svgPath.Length > 0) svgPath.AppendFormat(CultureInfo.InvariantCulture, $" N M{startPoint.X.ToString("f2")},{startPoint.Y.ToString("f2")} ");
-                                else svgPath.AppendFormat(CultureInfo.InvariantCulture, $" H M{startPoint.X.ToString("f2")},{startPoint.Y.ToString("f2")} ");
+                                // A polyline loop is tagged N when IsClockwise holds or nothing has
+                                // been written yet. Otherwise it is tagged H.
+                                if (IsClockwise(bulges) || svgPath.Length == 0) svgPath.AppendFormat(CultureInfo.InvariantCulture, $" N M{startPoint.X.ToString("f2", CultureInfo.InvariantCulture)},{startPoint.Y.ToString("f2", CultureInfo.InvariantCulture)} ");
+                                else svgPath.AppendFormat(CultureInfo.InvariantCulture, $" H M{startPoint.X.ToString("f2", CultureInfo.InvariantCulture)},{startPoint.Y.ToString("f2", CultureInfo.InvariantCulture)} ");
                                 for (int j = 0; j < bulges.Count; j++)
                                 {
                                     Point2d currentPoint = bulges[j].Vertex;
@@ -1075,7 +1076,7 @@ namespace accoreconsole
                                     if (bulge == 0)
                                     {
                                         // 绘制直线段
-                                        svgPath.AppendFormat(CultureInfo.InvariantCulture, $"L{nextPoint.X.ToString("f2")},{nextPoint.Y.ToString("f2")} ");
+                                        svgPath.AppendFormat(CultureInfo.InvariantCulture, $"L{nextPoint.X.ToString("f2", CultureInfo.InvariantCulture)},{nextPoint.Y.ToString("f2", CultureInfo.InvariantCulture)} ");
                                     }
                                     else
                                     {
@@ -1088,7 +1089,7 @@ namespace accoreconsole
                                         double sweepAngle = Math.Abs(endAngle - startAngle);
                                         // Here the final R field is 1 when the bulge is negative.
                                         int largeArcFlag = (!isCounterClockwise) ? 1 : 0;
-                                        svgPath.AppendFormat(CultureInfo.InvariantCulture, "R{0},{1},{2},{3},{4},{5} ", center.X.ToString("f2"), center.Y.ToString("f2"), radius, startAngle, endAngle, largeArcFlag);
+                                        svgPath.AppendFormat(CultureInfo.InvariantCulture, "R{0},{1},{2},{3},{4},{5} ", center.X.ToString("f2", CultureInfo.InvariantCulture), center.Y.ToString("f2", CultureInfo.InvariantCulture), radius, startAngle, endAngle, largeArcFlag);
                                     }
                                 }
                             }
@@ -1101,11 +1102,12 @@ namespace accoreconsole
                                 Point2d startPoint = cruves[0].StartPoint;
                                 // A curve loop is tagged N when IsClockwise holds or nothing has
                                 // been written yet. Otherwise it is tagged H.
-                                if (IsClockwise(cruves) || svgPath.Length == 0) svgPath.AppendFormat(CultureInfo.InvariantCulture, $" N M{startPoint.X.ToString("f2")},{startPoint.Y.ToString("f2")} ");
-                                else svgPath.AppendFormat(CultureInfo.InvariantCulture, $" H M{startPoint.X.ToString("f2")},{startPoint.Y.ToString("f2")} ");
+                                if (IsClockwise(cruves) || svgPath.Length == 0) svgPath.AppendFormat(CultureInfo.InvariantCulture, $" N M{startPoint.X.ToString("f2", CultureInfo.InvariantCulture)},{startPoint.Y.ToString("f2", CultureInfo.InvariantCulture)} ");
+                                else svgPath.AppendFormat(CultureInfo.InvariantCulture, $" H M{startPoint.X.ToString("f2", CultureInfo.InvariantCulture)},{startPoint.Y.ToString("f2", CultureInfo.InvariantCulture)} ");
 
-                                // This text has only L commands. Arcs and ellipses are flattened
-                                // to ten sample points each.
+                                // This text has L commands and, for a spline edge, an S command
+                                // with its control points. Arcs and ellipses are flattened to ten
+                                // sample points each.
                                 svgPath.Append(ConvertHatchLoopCurvesToSvgPath(hatchLoop1));
                                 try
                                 {
@@ -1284,6 +1286,10 @@ namespace accoreconsole
                     {
                         LogHelper.Error(CommonVariables.dwgFileName + ":" + e.ToString() + e.TargetSite.Name);
                     }
+                    if (!isError)
+                    {
+                        hatch.Dispose();
+                    }
                 }
             }
             catch (Autodesk.AutoCAD.Runtime.Exception ex)
@@ -1383,6 +1389,37 @@ namespace accoreconsole
 
                     string svgPath = svgBuilder.ToString();
                     Console.WriteLine(svgPath);
+                    // The boundary pieces become a block named by the hatch's handle, and a
+                    // reference places them by the hatch's ECS.
+                    if (!blockDic.ContainsKey(hatch.Handle.ToString()))
+                    {
+                        blockDic.Add(hatch.Handle.ToString(), new CadBlock() { Name = hatch.Handle.ToString(), Entities = entityList });
+                    }
+                    cadEntityList.CadEntityByBlockReferences.Add(new CadEntityByBlockReference()
+                    {
+                        Handle = string.IsNullOrEmpty(extraAttributes.Handle) ? hatch.Handle.ToString() : extraAttributes.Handle,
+                        BlockHandle = hatch.Handle.ToString(),
+                        DexId = hatch.Handle.Value,
+                        Layer = hatch.Layer,
+                        OwnerHandle = hatch.OwnerId.Handle.ToString(),
+                        Type = "INSERT",
+                        IsInsertBlock = extraAttributes.IsInsertBlock,
+                        Visible = hatch.Visible,
+                        AutoDelete = hatch.AutoDelete,
+                        Position = new Point(0, 0, 0),
+                        Rotation = 0,
+                        Scale = new Point(1, 1, 1),
+                        REVITID = "revitid",
+                        Name = hatch.Handle.ToString(),
+                        Normal = new Point(hatch.Normal.X, hatch.Normal.Y, hatch.Normal.Z),
+                        Color = extraAttributes.ColorIndex,
+                        AttributeReferences = new List<CadEntityByText>(),
+                        LineWeight = Tools.GetLineWeightValue(hatch, extraAttributes.IsInsertBlock, extraAttributes.BlockLineWeight),
+                        LineType = Tools.GetLineType(hatch),
+                        LinetypeScale = hatch.LinetypeScale,
+                        Sort = extraAttributes.Sort,
+                        BlockTransform = hatch.Ecs.ToArray()
+                    });
                     // HatchType is 3 for a pattern hatch, 2 for a gradient solid fill, and 1
                     // otherwise.
                     cadEntityByHatch = new CadEntityByHatch()
@@ -1451,9 +1488,9 @@ namespace accoreconsole
                     CalculateArcParameters(currentVertex, nextVertex, bulge,
                         out var center, out double radius, out double startAngle, out double endAngle, out bool isCCW);
 
-                    // The final R field is 1 when the bulge is positive (counterclockwise) and 0
+                    // The final R field is 1 when the bulge is negative (clockwise) and 0
                     // otherwise. Angles are written to four decimals.
-                    int largeArc = isCCW ? 1 : 0;
+                    int largeArc = isCCW ? 0 : 1;
                     path.AppendFormat(CultureInfo.InvariantCulture,
                         "R{0:f2},{1:f2},{2:f2},{3:f4},{4:f4},{5} ", center.X, center.Y, radius, startAngle, endAngle, largeArc);
                 }
@@ -1615,8 +1652,8 @@ namespace accoreconsole
         // 将HatchLoop转换为SVG路径格式
         public static StringBuilder ConvertHatchLoopCurvesToSvgPath(HatchLoop loop)
         {
-            // Only lines and sampled circular or elliptical arcs add text. Composite, external,
-            // offset and spline curves add nothing here.
+            // Lines, sampled circular or elliptical arcs and spline control points add text.
+            // Composite, external and offset curves add nothing here.
             StringBuilder svgPath = new StringBuilder();
             foreach (var curve in loop.Curves)
             {
@@ -1640,7 +1677,7 @@ namespace accoreconsole
                 }
                 else if (curve is SplineEntity2d spline)
                 {
-                    ProcessSpline(spline);
+                    svgPath.Append(ProcessSpline(spline));
                 }
                 else
                 {
@@ -1655,7 +1692,7 @@ namespace accoreconsole
         {
             StringBuilder svgPath = new StringBuilder();
 
-            svgPath.AppendFormat(CultureInfo.InvariantCulture, $"L{line.EndPoint.X.ToString("f2")},{line.EndPoint.Y.ToString("f2")} ");
+            svgPath.AppendFormat(CultureInfo.InvariantCulture, $"L{line.EndPoint.X.ToString("f2", CultureInfo.InvariantCulture)},{line.EndPoint.Y.ToString("f2", CultureInfo.InvariantCulture)} ");
 
             return svgPath;
         }
@@ -1668,7 +1705,7 @@ namespace accoreconsole
             var arcPoint = arc.GetSamplePoints(10);
             for (int i = 0; i < arcPoint.Length; i++)
             {
-                svgPath.AppendFormat("L{0},{1} ", arcPoint[i].X.ToString("f2"), (arcPoint[i].Y).ToString("f2"));
+                svgPath.AppendFormat("L{0},{1} ", arcPoint[i].X.ToString("f2", CultureInfo.InvariantCulture), (arcPoint[i].Y).ToString("f2", CultureInfo.InvariantCulture));
             }
 
             return svgPath;
@@ -1680,7 +1717,7 @@ namespace accoreconsole
             var arcPoint = ellipticalArc.GetSamplePoints(10);
             for (int i = 0; i < arcPoint.Length; i++)
             {
-                svgPath.AppendFormat("L{0},{1} ", arcPoint[i].X.ToString("f2"), (arcPoint[i].Y).ToString("f2"));
+                svgPath.AppendFormat("L{0},{1} ", arcPoint[i].X.ToString("f2", CultureInfo.InvariantCulture), (arcPoint[i].Y).ToString("f2", CultureInfo.InvariantCulture));
             }
             return svgPath;
         }
@@ -1702,7 +1739,7 @@ namespace accoreconsole
             for (int i = 1; i < spline.NumControlPoints; i++)
             {
                 var point = spline.GetControlPointAt(i);
-                svgPath.AppendFormat(CultureInfo.InvariantCulture, $"{point.X.ToString("f2")},{point.Y.ToString("f2")},");
+                svgPath.AppendFormat(CultureInfo.InvariantCulture, $"{point.X.ToString("f2", CultureInfo.InvariantCulture)},{point.Y.ToString("f2", CultureInfo.InvariantCulture)},");
             }
 
 
@@ -1726,16 +1763,17 @@ namespace accoreconsole
             double chordLength = start.GetDistanceTo(end);
 
             // 计算半径
-            radius = Math.Abs(chordLength / (2 * Math.Sin(Math.Atan(bulge))));
+            radius = Math.Abs(chordLength / (2 * Math.Sin(2 * Math.Atan(bulge))));
 
             // 计算弧的偏移角度
             double offsetAngle = Math.Atan(bulge);
 
             // 计算圆心坐标
             double cosTheta = chordLength / 2 * chordLength / 2;
-            // Because radius = chord / (2·|sin(atan(bulge))|) is never below half the chord,
-            // radius² − (chord/2)² is never negative and the square root stays real.
-            double sinTheta = Math.Sqrt(radius * radius - cosTheta);
+            // Because radius = chord / (2·|sin(2·atan(bulge))|) is never below half the chord,
+            // radius² − (chord/2)² is never negative and the square root stays real. An arc of
+            // more than half a circle (|bulge| > 1) has its centre on the other side of the chord.
+            double sinTheta = Math.Sqrt(radius * radius - cosTheta) * Math.Sign(1 - bulge * bulge);
             // Coincident start and end points give chordLength 0, and these divisions produce a
             // NaN centre.
             double dy = sinTheta * (end.Y - start.Y) / chordLength;

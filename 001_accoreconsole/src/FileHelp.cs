@@ -16,7 +16,7 @@ namespace accoreconsole
         /// <param name="fileName"></param>
         public static void FileWriteLine(string wordsLine, string fileName)
         {
-            using (var fs = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+            using (var fs = new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite))
             {
                 // Writes UTF-8 without a byte order mark.
                 StreamWriter sw = new StreamWriter(fs, new UTF8Encoding(false), 65535);
@@ -89,7 +89,7 @@ namespace accoreconsole
         /// <param name="fileName">文件路径</param>
         public static void FileWriteLineByBinaryWriter(Byte[] obj, String fileName)
         {
-            BinaryWriter binWriter = new BinaryWriter(new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite));
+            BinaryWriter binWriter = new BinaryWriter(new FileStream(fileName, FileMode.Create, FileAccess.ReadWrite));
             binWriter.Write(obj);
             binWriter.Close();
         }

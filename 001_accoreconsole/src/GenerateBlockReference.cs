@@ -625,7 +625,7 @@ namespace accoreconsole
                                   {
                                       // 变换圆心到块引用的坐标系
                                       var transformedCircle = new Circle();
-                                      transformedCircle.Center = blockRef.Position;
+                                      transformedCircle.Center = circle1.Center.TransformBy(blockRef.BlockTransform);
                                       transformedCircle.Radius = circle1.Radius *blockRef.ScaleFactors.X;
                                       transformedCircle.Layer=blockRef.Layer;
                                       circles.Add(transformedCircle);
@@ -648,7 +648,8 @@ namespace accoreconsole
                         axisId = mtext.Text?.Trim();
                     else if (entity is BlockReference blockRef)
                     {
-                        // The loop stops at the first attribute whose trimmed text is not empty.
+                        // An attribute tagged A with text wins; otherwise the first attribute with
+                        // text is kept.
                         foreach (ObjectId attId in blockRef.AttributeCollection)
                         {
                             AttributeReference attRef = trans.GetObject(attId, OpenMode.ForRead) as AttributeReference;
@@ -656,7 +657,7 @@ namespace accoreconsole
                             {
                                 // 优先使用 tag 为 A 的属性，或者取第一个属性
                                 axisId = attRef.TextString?.Trim();
-                                if (!string.IsNullOrEmpty(axisId))
+                                if (attRef.Tag == "A" && !string.IsNullOrEmpty(axisId))
                                     break;
                             }
                         }
@@ -794,7 +795,7 @@ namespace accoreconsole
                                 {
                                     try
                                     {
-                                        if (!startCircle.Handle.Equals(endCircle.Handle))
+                                        if (startCircle != endCircle)
                                         {
                                             connectingLines.Add(line);                                        
                                         }
@@ -987,7 +988,6 @@ namespace accoreconsole
             Vector3d totalVector = new Vector3d();
             foreach (var segment in axisInfo.Segments)
             {
-                totalVector = new Vector3d();
                 totalVector += segment.End - segment.Start;
             }
             // 判断主方向

@@ -397,7 +397,7 @@ namespace accoreconsole
                         foreach (var item in uniCodeList)
                         {
                             int unicode = (int)item;
-                            string uniCodeValue = "\\u" + unicode.ToString("X4").Substring((unicode.ToString("X4").Length - 4), 4);//Unicode编码 
+                            string uniCodeValue = string.Concat(char.ConvertFromUtf32(unicode).Select(c => "\\u" + ((int)c).ToString("X4")));//Unicode编码, as a surrogate pair above the basic plane
                             var isChn = (unicode >= 0xAC00 && unicode <= 0xD7AF) || // 韩文音节范围
                             (unicode >= 0x1100 && unicode <= 0x11FF) || // 韩文Jamo范围
                             (unicode >= 0x3130 && unicode <= 0x318F); // 韩文兼容Jamo范围

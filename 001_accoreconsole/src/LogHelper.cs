@@ -39,8 +39,8 @@ namespace accoreconsole
                 {
                     if (log == null)
                     {
-                        // log is assigned before configuring, so if anything below throws, later
-                        // calls skip this block and setup is never retried.
+                        // log is assigned before configuring; if anything below throws, the catch
+                        // clears it so that the next call sets up again.
                         log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
                         XmlConfigurator.ConfigureAndWatch(new FileInfo(log4netConfigPath));  //建议使用次方法加载log配置文件，功能类似于过时的log.Configure()方法
@@ -80,6 +80,7 @@ namespace accoreconsole
             }
             catch (Exception ex)
             {
+                log = null;
                 return false;
             }
         }

@@ -32,7 +32,7 @@ namespace accoreconsole
 
         /// <summary>
         /// Builds the transform from the drawing's "*Active*" UCS record, using that record's
-        /// origin and X axis. Returns Matrix3d.Identity when the record is absent.
+        /// origin, X axis and Y axis. Returns Matrix3d.Identity when the record is absent.
         /// </summary>
         public static Matrix3d GetCurrentUcsFromSideDatabase(Database sideDb)
         {
@@ -43,9 +43,9 @@ namespace accoreconsole
                 {
                     UcsTableRecord ucsTableRecord = (UcsTableRecord)transaction.GetObject(ucsTable["*Active*"], OpenMode.ForRead);
                     Vector3d xAxis = ucsTableRecord.XAxis;
-                    Vector3d perpendicularVector = ucsTableRecord.YAxis.GetPerpendicularVector();
-                    Vector3d vector = xAxis.CrossProduct(perpendicularVector);
-                    Matrix3d result = Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, ucsTableRecord.Origin, xAxis, perpendicularVector, vector);
+                    Vector3d yAxis = ucsTableRecord.YAxis;
+                    Vector3d vector = xAxis.CrossProduct(yAxis);
+                    Matrix3d result = Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, ucsTableRecord.Origin, xAxis, yAxis, vector);
 					transaction.Commit();
 					return result;
                 }
@@ -713,7 +713,7 @@ namespace accoreconsole
         /// </summary>
         public static string GetFontFileNameByFontName(string fontName)
         {
-            RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Fonts", false);
+            using RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Fonts", false);
             string[] valueNames = registryKey.GetValueNames();
             string[] array = valueNames;
             int i = 0;
