@@ -1751,9 +1751,9 @@ namespace accoreconsole
 
 
         /// <summary>
-        /// Turns a bulge segment into centre, radius and end angles. A positive bulge puts the
-        /// centre to the left of the start→end direction, and a negative bulge puts it to the
-        /// right.
+        /// Turns a bulge segment into centre, radius and end angles. A positive bulge below 1 puts
+        /// the centre to the left of the start→end direction, and a negative one above -1 puts it
+        /// to the right; past a half circle the sides swap.
         /// </summary>
         private static void CalculateArcParameters(Point2d start, Point2d end, double bulge,
             out Point2d center, out double radius, out double startAngle, out double endAngle, out bool isCounterClockwise)
