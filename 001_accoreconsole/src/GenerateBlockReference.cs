@@ -793,20 +793,11 @@ namespace accoreconsole
                                 // 如果线段的起点和终点都在两个不同的圆圈上，则这是连接线
                                 if (startCircle != null && endCircle != null)
                                 {
-                                    try
+                                    // Circles rebuilt from label blocks all have handle 0, so the
+                                    // two ends are told apart by reference.
+                                    if (startCircle != endCircle)
                                     {
-                                        if (startCircle != endCircle)
-                                        {
-                                            connectingLines.Add(line);                                        
-                                        }
-                                    }
-                                    catch
-                                    {
-                                        // 如果Handle属性可能为null，使用引用相等性比较
-                                        if (startCircle != endCircle)
-                                        {
-                                            connectingLines.Add(line);
-                                        }
+                                        connectingLines.Add(line);
                                     }
                                 }
                             }
