@@ -19,8 +19,9 @@ namespace MiriLin.Common
         private static bool Islog = true;
         /// <summary>
         /// Sets up the logger only once. Later calls only switch logging on or off. Returns false
-        /// if setup threw; the next call then sets up again. The config must define a RollingFileAppender named "LogFileAppender".
-        /// Otherwise fileAppender stays null and setup fails.
+        /// if setup threw; the next call then sets up again. The config must define a
+        /// RollingFileAppender named "LogFileAppender". Otherwise fileAppender stays null and
+        /// setup fails.
         /// </summary>
         public static bool InitLog4netConfigPathAndFileName(string log4netConfigPath, string fileName, string logFileName, string logFilePathBase, bool isLog = true)
         {
