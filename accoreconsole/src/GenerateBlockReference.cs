@@ -167,7 +167,7 @@ namespace accoreconsole
 
             using (Transaction trans = acCurDb.TransactionManager.StartTransaction())
             {
-                LayerTable LayerTable = (LayerTable)trans.GetObject(acCurDb.LayerTableId, OpenMode.ForRead);
+                LayerTable layerTable = (LayerTable)trans.GetObject(acCurDb.LayerTableId, OpenMode.ForRead);
                 List<string> sqlStatements = new List<string>();
                 // The root row for the drawing has glid "1" under parent "0" at level 0. Each
                 // layer becomes a level-1 child of "1", keyed by its layer handle.
@@ -176,25 +176,24 @@ namespace accoreconsole
                     sqlStatements.Add(BuildTreeInsertStatement("1", "0", 0, CommonVariables.dwgFileName, "0", "", CommonVariables.dwgFileName));
                 }
                 List<LayerInfoDto> layerInfos = new List<LayerInfoDto>();
-                foreach (ObjectId layerId in LayerTable)
+                foreach (ObjectId layerId in layerTable)
                 {
-                    using (LayerTableRecord LayerTableRecord = (LayerTableRecord)layerId.GetObject(OpenMode.ForRead))
+                    using (LayerTableRecord layerRecord = (LayerTableRecord)layerId.GetObject(OpenMode.ForRead))
                     {
-                        Color color=LayerTableRecord.Color;
                         layerInfos.Add(new LayerInfoDto()
                         {
-                            Name = LayerTableRecord.Name,
-                            LineWeight = (short)LayerTableRecord.LineWeight,
-                            IsFrozen = LayerTableRecord.IsFrozen,
-                            IsOff = LayerTableRecord.IsOff,
-                            Color = color,
+                            Name = layerRecord.Name,
+                            LineWeight = (short)layerRecord.LineWeight,
+                            IsFrozen = layerRecord.IsFrozen,
+                            IsOff = layerRecord.IsOff,
+                            Color = layerRecord.Color,
                             Handle = layerId.Handle.ToString()
                         });
                         if (CommonVariables.cadIsWriteDB == true)
                         {
                             // Semicolons in layer names are replaced before escaping, so the
                             // stored name never holds the character each statement ends with.
-                            sqlStatements.Add(BuildTreeInsertStatement(layerId.Handle.ToString(), "1", 1, LayerTableRecord.Name.Replace(";", @"\u003B"), "0", "", CommonVariables.dwgFileName));
+                            sqlStatements.Add(BuildTreeInsertStatement(layerId.Handle.ToString(), "1", 1, layerRecord.Name.Replace(";", @"\u003B"), "0", "", CommonVariables.dwgFileName));
                         }
                     }
                 }
@@ -250,17 +249,17 @@ namespace accoreconsole
                 {
                     Color color = layerInfo.Color;
                     // This packs RGB into one integer. R 255, G 128, B 0 gives 16744448.
-                    int colorString = color.ColorValue.R * 65536 + color.ColorValue.G * 256 + color.ColorValue.B;
-                    int ColorIndex = GetOrCreateColorIndex(colorString);
+                    int rgb = color.ColorValue.R * 65536 + color.ColorValue.G * 256 + color.ColorValue.B;
+                    int ColorIndex = GetOrCreateColorIndex(rgb);
                     // -3 is the default line weight and maps to lwDefault. Any other value is
                     // scaled by 0.01, so 25 becomes 0.25.
-                    var safeLinWet = (short)layerInfo.LineWeight == -3 ? CommonVariables.lwDefault : (short)layerInfo.LineWeight * 0.01;
+                    var lineWeight = layerInfo.LineWeight == (short)LineWeight.ByLineWeightDefault ? CommonVariables.lwDefault : layerInfo.LineWeight * 0.01;
                     Layers.Add(layerInfo.Name, new layerBolck()
                     {
                         IsFrozen = layerInfo.IsFrozen,
                         IsOff = layerInfo.IsOff,
                         Color = ColorIndex,
-                        LineWeight = safeLinWet,
+                        LineWeight = lineWeight,
                         Handles = new List<string>()
                     });
                 }
@@ -270,19 +269,19 @@ namespace accoreconsole
         /// <summary>
         /// 获取或创建颜色索引
         /// </summary>
-        private int GetOrCreateColorIndex(int colorstr)
+        private int GetOrCreateColorIndex(int rgb)
         {
             int ColorIndex;
             // The first time a colour is seen it takes the current counter, which is then
             // advanced. Repeated colours reuse their index, so equal RGB always maps to one index.
-            if (CommonVariables.ColorIndexDic.ContainsKey(colorstr))
+            if (CommonVariables.ColorIndexDic.ContainsKey(rgb))
             {
-                ColorIndex = CommonVariables.ColorIndexDic[colorstr];
+                ColorIndex = CommonVariables.ColorIndexDic[rgb];
             }
             else
             {
                 ColorIndex = CommonVariables.ColorIndex;
-                CommonVariables.ColorIndexDic.Add(colorstr, ColorIndex);
+                CommonVariables.ColorIndexDic.Add(rgb, ColorIndex);
                 CommonVariables.ColorIndex = CommonVariables.ColorIndex + 1;
             }
             return ColorIndex;
@@ -503,7 +502,7 @@ namespace accoreconsole
                 return false;
             }
             //块引用验证
-            if (entity is BlockReference block1 && double.IsNaN(block1.Rotation))
+            if (entity is BlockReference blockReference && double.IsNaN(blockReference.Rotation))
             {
                 return false;
             }
@@ -619,14 +618,14 @@ namespace accoreconsole
                           {
                               foreach (ObjectId objId in blockDef)
                               {
-                                  Circle circle1 = trans.GetObject(objId, OpenMode.ForRead) as Circle;
+                                  Circle definitionCircle = trans.GetObject(objId, OpenMode.ForRead) as Circle;
 
-                                  if (circle1 != null)
+                                  if (definitionCircle != null)
                                   {
                                       // 变换圆心到块引用的坐标系
                                       var transformedCircle = new Circle();
-                                      transformedCircle.Center = circle1.Center.TransformBy(blockRef.BlockTransform);
-                                      transformedCircle.Radius = circle1.Radius *blockRef.ScaleFactors.X;
+                                      transformedCircle.Center = definitionCircle.Center.TransformBy(blockRef.BlockTransform);
+                                      transformedCircle.Radius = definitionCircle.Radius *blockRef.ScaleFactors.X;
                                       transformedCircle.Layer=blockRef.Layer;
                                       circles.Add(transformedCircle);
                                   }
@@ -904,12 +903,12 @@ namespace accoreconsole
             var optimizedDatas = new AxisGridData();
             foreach (var item in intersections)
             {
-                var axisInfos = new AxisInfo()
+                var axisInfo = new AxisInfo()
                 {
                     Handle = item.Value.Handle,
                     Intersections = item.Value.Intersections,                   
                 };
-                optimizedDatas.Axes.Add(item.Key, axisInfos);
+                optimizedDatas.Axes.Add(item.Key, axisInfo);
             }
 
             return optimizedDatas;
@@ -935,10 +934,8 @@ namespace accoreconsole
         /// <summary>
         /// 预计算所有轴线的相交点
         /// </summary>
-        private List<KeyValuePair<string, AxisInfo>> PrecomputeIntersections(Dictionary<string, AxisInfo> axisInfoLst)
+        private List<KeyValuePair<string, AxisInfo>> PrecomputeIntersections(Dictionary<string, AxisInfo> axialGrid)
         {
-
-            var axialGrid = axisInfoLst;
             // Axes with no segments come back as "Unknown" and join neither list, so they get no
             // intersections. Only X and Y are compared, and a tie goes to "V".
             var horizontalAxes = axialGrid.Where(kvp => DetermineAxisDirection(kvp.Value) == "H").ToList();
@@ -1016,12 +1013,10 @@ namespace accoreconsole
                 var hCenter = new Point3d((hSeg.Start.X + hSeg.End.X) / 2, (hSeg.Start.Y + hSeg.End.Y) / 2, 0);
                 var vCenter = new Point3d((vSeg.Start.X + vSeg.End.X) / 2, (vSeg.Start.Y + vSeg.End.Y) / 2, 0);
 
-                var centerIntersection = new Point3d(
+                return new Point3d(
                     Math.Round(vCenter.X,2),
                     Math.Round(hCenter.Y,2),
                     0);
-
-                return centerIntersection;
             }
 
             return null;
@@ -1049,11 +1044,10 @@ namespace accoreconsole
             // u 0.5, so the result is (5,0).
             if (t >= 0 && t <= 1 && u >= 0 && u <= 1)
             {
-                var intersection = new Point3d(
+                return new Point3d(
                     Math.Round(p1.X + t * (p2.X - p1.X),2),
                     Math.Round(p1.Y + t * (p2.Y - p1.Y),2),
                     0);
-                return intersection;
             }
 
             return null;
@@ -1069,7 +1063,7 @@ namespace accoreconsole
             List<RadiusDimensionInfo> radiusDimensionInfos = new List<RadiusDimensionInfo>();
             using (Transaction trans = database.TransactionManager.StartTransaction())
             {
-                BlockTable bt = (BlockTable)trans.GetObject(database.BlockTableId, OpenMode.ForRead) as BlockTable;
+                BlockTable bt = (BlockTable)trans.GetObject(database.BlockTableId, OpenMode.ForRead);
 
                 using (BlockTableRecord btr = (BlockTableRecord)trans.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForRead))
                 {
@@ -1083,9 +1077,9 @@ namespace accoreconsole
 
 
                     StringBuilder builderSQL = new StringBuilder();
-                    foreach (ObjectId ent in btr)
+                    foreach (ObjectId entId in btr)
                     {
-                        using (Autodesk.AutoCAD.DatabaseServices.Entity objCadModel = (Autodesk.AutoCAD.DatabaseServices.Entity)ent.GetObject(OpenMode.ForRead, false, false))
+                        using (Autodesk.AutoCAD.DatabaseServices.Entity objCadModel = (Autodesk.AutoCAD.DatabaseServices.Entity)entId.GetObject(OpenMode.ForRead, false, false))
                         {
                             LayerTableRecord entLayerTableRecord = objCadModel.LayerId.GetObject(OpenMode.ForRead) as LayerTableRecord;
 
@@ -1133,9 +1127,7 @@ namespace accoreconsole
                                objCadModel is Autodesk.AutoCAD.DatabaseServices.Surface ||
                                objCadModel is Autodesk.AutoCAD.DatabaseServices.Region)
                                 {
-                                    int parameter = 0;
-                                    string REVITOBJ = AddEntity.GetREVITID(objCadModel);
-                                    AddCadPropertyModelDB(objCadModel, parameter, objCadModel.Handle.ToString(), REVITOBJ);
+                                    AddCadPropertyModelDB(objCadModel, 0, objCadModel.Handle.ToString(), AddEntity.GetREVITID(objCadModel));
                                 }
                                 if (objCadModel is Autodesk.AutoCAD.DatabaseServices.Polyline ||
                               objCadModel is Autodesk.AutoCAD.DatabaseServices.Polyline2d ||
@@ -1167,16 +1159,16 @@ namespace accoreconsole
                                         if (objCadModel is BlockReference objcadBlock)
                                         {
                                             BlockTableRecord btrEntity = trans.GetObject(objcadBlock.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord;
-                                            bool isNoEmpty = false;
+                                            bool hasEntities = false;
                                             foreach (var btrEntityId in btrEntity)
                                             {
-                                                isNoEmpty = true;
+                                                hasEntities = true;
                                                 break;
                                             }
                                             // References to block definitions with no entities are
                                             // skipped entirely. They get no handle, no JSON and no
                                             // radius entry.
-                                            if (btrEntity == null || isNoEmpty==false)
+                                            if (btrEntity == null || hasEntities==false)
                                             {
                                                 continue;
                                             }
@@ -1283,10 +1275,10 @@ namespace accoreconsole
                         // This runs only when at least one handle was appended, so Length - 1 is
                         // never negative.
                         builderSQL.Remove(builderSQL.Length - 1, 1);
-                        string commerComertModel = GenerateCadSqlDB.addCADmodel_spaceModel("Model", builderSQL.ToString());
-                        if (!string.IsNullOrEmpty(commerComertModel))
+                        string spaceSql = GenerateCadSqlDB.addCADmodel_spaceModel("Model", builderSQL.ToString());
+                        if (!string.IsNullOrEmpty(spaceSql))
                         {
-                            GenerateMultithreading.ThreadGeneratingDB(new List<string> { commerComertModel });
+                            GenerateMultithreading.ThreadGeneratingDB(new List<string> { spaceSql });
                         }
                     }
 
@@ -1373,12 +1365,12 @@ namespace accoreconsole
                     {
                         BlockTableRecord btrLayout = (BlockTableRecord)trans.GetObject(layout.BlockTableRecordId,
                           OpenMode.ForRead);
-                        bool notNoViewport = true;//默认为True
+                        bool isLayoutEmpty = true;//默认为True
                         // The first pass only decides whether the layout has anything visible and
                         // supported. Viewports count for this.
-                        foreach (ObjectId ent in btrLayout)
+                        foreach (ObjectId entId in btrLayout)
                         {
-                            using (Autodesk.AutoCAD.DatabaseServices.Entity objCadModel = (Autodesk.AutoCAD.DatabaseServices.Entity)ent.GetObject(OpenMode.ForRead, false, false))
+                            using (Autodesk.AutoCAD.DatabaseServices.Entity objCadModel = (Autodesk.AutoCAD.DatabaseServices.Entity)entId.GetObject(OpenMode.ForRead, false, false))
                             {
                                 LayerTableRecord entLayerTableRecord = (LayerTableRecord)objCadModel.LayerId.GetObject(OpenMode.ForRead);
                                 if (objCadModel.Visible == true && entLayerTableRecord.IsOff == false && entLayerTableRecord.IsFrozen == false)
@@ -1404,7 +1396,7 @@ namespace accoreconsole
                                   objCadModel is Autodesk.AutoCAD.DatabaseServices.BlockReference ||
                                        objCadModel is Autodesk.AutoCAD.DatabaseServices.Viewport)
                                     {
-                                        notNoViewport = false;
+                                        isLayoutEmpty = false;
                                         if (!(objCadModel is Autodesk.AutoCAD.DatabaseServices.Viewport))
                                         {
                                             // EntityAllisNoViewport is only ever set to false
@@ -1420,7 +1412,7 @@ namespace accoreconsole
                         }
                         // Layouts with nothing visible and supported are skipped, so they get no
                         // viewport entry, no space record and no JSON.
-                        if (notNoViewport == true)
+                        if (isLayoutEmpty == true)
                         {
                             continue;
                         }
@@ -1432,9 +1424,9 @@ namespace accoreconsole
                         }
 
                         StringBuilder builderSQL = new StringBuilder();
-                        foreach (ObjectId ent in btrLayout)
+                        foreach (ObjectId entId in btrLayout)
                         {
-                            using (Autodesk.AutoCAD.DatabaseServices.Entity objCadModel = (Autodesk.AutoCAD.DatabaseServices.Entity)ent.GetObject(OpenMode.ForRead, false, false))
+                            using (Autodesk.AutoCAD.DatabaseServices.Entity objCadModel = (Autodesk.AutoCAD.DatabaseServices.Entity)entId.GetObject(OpenMode.ForRead, false, false))
                             {
                                 LayerTableRecord entLayerTableRecord = (LayerTableRecord)objCadModel.LayerId.GetObject(OpenMode.ForRead);
                                 if (objCadModel.Visible == true && entLayerTableRecord.IsOff == false && entLayerTableRecord.IsFrozen == false)
@@ -1490,10 +1482,10 @@ namespace accoreconsole
                         if (builderSQL.Length > 0)
                         {
                             builderSQL.Remove(builderSQL.Length - 1, 1);                           
-                            string commerComert = GenerateCadSqlDB.addCADmodel_spaceModel(layout.LayoutName, builderSQL.ToString());
-                            if (!string.IsNullOrEmpty(commerComert))
+                            string spaceSql = GenerateCadSqlDB.addCADmodel_spaceModel(layout.LayoutName, builderSQL.ToString());
+                            if (!string.IsNullOrEmpty(spaceSql))
                             {
-                                GenerateMultithreading.ThreadGeneratingDB(new List<string>() { commerComert });
+                                GenerateMultithreading.ThreadGeneratingDB(new List<string>() { spaceSql });
                             }
                         }
 
@@ -1592,15 +1584,14 @@ namespace accoreconsole
                 // 构建绝对边界
                 double halfWidth = viewWidth / 2.0;
                 double halfHeight = viewHeight / 2.0;
-                double leftbottom = cameraPosition.X - halfWidth;
-                double rightTop = cameraPosition.X + halfWidth;
-                // xCenterPoint holds the bottom edge Y, and yCenterPoint holds the top edge Y.
-                double xCenterPoint = cameraPosition.Y - halfHeight;
-                double yCenterPoint = cameraPosition.Y + halfHeight;
-                boundingBox = new Box(leftbottom, xCenterPoint, rightTop, yCenterPoint);
+                double left = cameraPosition.X - halfWidth;
+                double right = cameraPosition.X + halfWidth;
+                double bottom = cameraPosition.Y - halfHeight;
+                double top = cameraPosition.Y + halfHeight;
+                boundingBox = new Box(left, bottom, right, top);
                 CenterPoint = boundingBox.Center;
-                currentViewWidth = rightTop - leftbottom;
-                currentViewHeight = yCenterPoint - xCenterPoint;
+                currentViewWidth = right - left;
+                currentViewHeight = top - bottom;
             }
 
             CommonVariables.ViewPort.Add(LayoutName, new ViewPort()
