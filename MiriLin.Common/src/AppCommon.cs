@@ -80,10 +80,6 @@ namespace MiriLin.Common
                         // A failure on one file is logged and the remaining files are still added.
                         try {
                             byte[] buffer = new byte[4096];
-                            var tArr = file.Split('\\');
-                            var tmp = tArr.Length;
-                            var fn = tArr[tmp - 1];
-
                             ZipEntry entry = new ZipEntry(file.Substring(staticFile.LastIndexOf("\\") + 1));
                             entry.DateTime = DateTime.Now;
                             s.PutNextEntry(entry);

@@ -34,11 +34,11 @@ namespace MiriLin.Common
                 {
                     log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
                     XmlConfigurator.ConfigureAndWatch(new FileInfo(log4netConfigPath));
-                    log4net.Appender.IAppender[] lassAppender = log.Logger.Repository.GetAppenders();
+                    log4net.Appender.IAppender[] appenders = log.Logger.Repository.GetAppenders();
 
                     RollingFileAppender fileAppender = null;
 
-                    foreach (log4net.Appender.IAppender a in lassAppender)
+                    foreach (log4net.Appender.IAppender a in appenders)
                     {
                         if (a.Name == "LogFileAppender")
                         {

@@ -30,23 +30,23 @@ namespace CadModelLib.CadModel.Common
         /// </summary>
         public Point(double[] xyz) : this(xyz, 0) { }
         /// <summary>
-        /// value is the number of decimal places, and Math.Round throws outside 0 to 15. Midpoints
+        /// decimals is the number of decimal places, and Math.Round throws outside 0 to 15. Midpoints
         /// round away from zero, so 2.5 gives 3 and -2.5 gives -3.
         /// </summary>
-        public Point(double[] xyz, int value)
+        public Point(double[] xyz, int decimals)
         {
             if (xyz.Length < 2)
             {
                 throw new ArgumentException("Array must have at least 2 elements.");
             }
 
-            X = Math.Round(xyz[0], value, MidpointRounding.AwayFromZero);
-            Y = Math.Round(xyz[1], value, MidpointRounding.AwayFromZero);
+            X = Math.Round(xyz[0], decimals, MidpointRounding.AwayFromZero);
+            Y = Math.Round(xyz[1], decimals, MidpointRounding.AwayFromZero);
             
             // 如果有Z坐标，保存它
             if (xyz.Length == 3)
             {
-                Z = Math.Round(xyz[2], value, MidpointRounding.AwayFromZero);
+                Z = Math.Round(xyz[2], decimals, MidpointRounding.AwayFromZero);
             }
             else
             {
@@ -62,11 +62,11 @@ namespace CadModelLib.CadModel.Common
         /// <summary>
         /// Unlike the array form, this constructor keeps infinities.
         /// </summary>
-        public Point(double x, double y,double z, int value)
+        public Point(double x, double y,double z, int decimals)
         {
-            X = Math.Round(x, value, MidpointRounding.AwayFromZero);
-            Y = Math.Round(y, value, MidpointRounding.AwayFromZero);
-            Z = Math.Round(z, value, MidpointRounding.AwayFromZero);
+            X = Math.Round(x, decimals, MidpointRounding.AwayFromZero);
+            Y = Math.Round(y, decimals, MidpointRounding.AwayFromZero);
+            Z = Math.Round(z, decimals, MidpointRounding.AwayFromZero);
         }
 
         /// <summary>
