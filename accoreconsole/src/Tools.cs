@@ -62,11 +62,10 @@ namespace accoreconsole
         /// </summary>
         public static object GetSystemVariableFromSideDatabase(Database sideDb, string varName)
         {
-            string text = varName.ToUpper();
-            string text2 = text;
-            if (text2 != null)
+            string upperName = varName.ToUpper();
+            if (upperName != null)
             {
-                switch (text2)
+                switch (upperName)
                 {
                     case "MIRRTEXT":
                         return sideDb.Mirrtext;
@@ -122,8 +121,7 @@ namespace accoreconsole
 						// indexing an empty array.
 						if (data != null && data.AsArray().Length != 0)
 						{
-							object value = data.AsArray()[0].Value;
-							 return value;
+							return data.AsArray()[0].Value;
 						}
 					}
 				}
@@ -140,31 +138,31 @@ namespace accoreconsole
         /// </summary>
         internal static string GetFontName(Entity ent, ref bool IsTTF, ref string FontFileName, ref string BigFontFileName)
         {
-            string text = string.Empty;
+            string styleName = string.Empty;
             if (ent is DBText)
             {
-                text = ((DBText)ent).TextStyleName;
+                styleName = ((DBText)ent).TextStyleName;
             }
             if (ent is MText)
             {
-                text = ((MText)ent).TextStyleName;
+                styleName = ((MText)ent).TextStyleName;
             }
-            if (CommonVariables.TextStyleDic.ContainsKey(text))
+            if (CommonVariables.TextStyleDic.ContainsKey(styleName))
             {
-                IsTTF = CommonVariables.TextStyleDic[text].IsTTF;
-                FontFileName = CommonVariables.TextStyleDic[text].FontFileName;
-                BigFontFileName = CommonVariables.TextStyleDic[text].BigFontFileName;
+                IsTTF = CommonVariables.TextStyleDic[styleName].IsTTF;
+                FontFileName = CommonVariables.TextStyleDic[styleName].FontFileName;
+                BigFontFileName = CommonVariables.TextStyleDic[styleName].BigFontFileName;
             }
             else
             {
                 // Fallback for unknown styles. TextStyleDic must hold a "simsun.ttf" entry, or the
                 // indexer throws KeyNotFoundException.
-                text = "simsun.ttf";
-                IsTTF = CommonVariables.TextStyleDic[text].IsTTF;
-                FontFileName = CommonVariables.TextStyleDic[text].FontFileName;
-                BigFontFileName = CommonVariables.TextStyleDic[text].BigFontFileName;
+                styleName = "simsun.ttf";
+                IsTTF = CommonVariables.TextStyleDic[styleName].IsTTF;
+                FontFileName = CommonVariables.TextStyleDic[styleName].FontFileName;
+                BigFontFileName = CommonVariables.TextStyleDic[styleName].BigFontFileName;
             }
-            return text;
+            return styleName;
         }
 
 
@@ -178,34 +176,29 @@ namespace accoreconsole
         {
             string result = string.Empty;
             // CodeBase is a file URI; LocalPath turns it into a plain directory path.
-            string text = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
+            string assemblyDir = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
             // Only the file name is kept, so a caller passing a full path still searches these
             // folders rather than its own directory.
             file = Path.GetFileName(file);
-            FileInfo fileInfo = new FileInfo(text + "\\Fonts\\" + file);
-            bool flag = fileInfo.Exists;
-            if (flag)
+            FileInfo fileInfo = new FileInfo(assemblyDir + "\\Fonts\\" + file);
+            if (fileInfo.Exists)
             {
                 result = fileInfo.FullName;
             }
-            bool flag2 = string.IsNullOrEmpty(result);
-            if (flag2)
+            if (string.IsNullOrEmpty(result))
             {
                 // The registry lookup for the install folder runs only when the first folder
                 // misses.
                 fileInfo = new FileInfo(GetAutoCadLoaction() + "\\Fonts\\" + file);
-                bool flag3 = fileInfo.Exists;
-                if (flag3)
+                if (fileInfo.Exists)
                 {
                     result = fileInfo.FullName;
                 }
             }
-            bool flag4 = string.IsNullOrEmpty(result);
-            if (flag4)
+            if (string.IsNullOrEmpty(result))
             {
                 fileInfo = new FileInfo(System.IO.Path.Combine(Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders").GetValue("Fonts") as string, file));
-                bool flag5 = fileInfo.Exists;
-                if (flag5)
+                if (fileInfo.Exists)
                 {
                     result = fileInfo.FullName;
                 }
@@ -220,29 +213,24 @@ namespace accoreconsole
         public static FileInfo GetAutoCadFontFileInfo(string file)
         {
             string result = string.Empty;
-            string text = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
-            FileInfo fileInfo = new FileInfo(text + "\\Fonts\\" + file);
-            bool flag = fileInfo.Exists;
-            if (flag)
+            string assemblyDir = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
+            FileInfo fileInfo = new FileInfo(assemblyDir + "\\Fonts\\" + file);
+            if (fileInfo.Exists)
             {
                 result = fileInfo.FullName;
             }
-            bool flag2 = string.IsNullOrEmpty(result);
-            if (flag2)
+            if (string.IsNullOrEmpty(result))
             {
                 fileInfo = new FileInfo(GetAutoCadLoaction() + "\\Fonts\\" + file);
-                bool flag3 = fileInfo.Exists;
-                if (flag3)
+                if (fileInfo.Exists)
                 {
                     result = fileInfo.FullName;
                 }
             }
-            bool flag4 = string.IsNullOrEmpty(result);
-            if (flag4)
+            if (string.IsNullOrEmpty(result))
             {
                 fileInfo = new FileInfo(System.IO.Path.Combine(Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders").GetValue("Fonts") as string, file));
-                bool flag5 = fileInfo.Exists;
-                if (flag5)
+                if (fileInfo.Exists)
                 {
                     result = fileInfo.FullName;
                 }
@@ -252,7 +240,7 @@ namespace accoreconsole
             // checked here; callers should test Exists.
             if (string.IsNullOrEmpty(result))
 		    {
-                result = text + "\\Fonts\\simsun.ttf";
+                result = assemblyDir + "\\Fonts\\simsun.ttf";
                 fileInfo = new FileInfo(result);
 		    }
             return fileInfo;
@@ -275,19 +263,19 @@ namespace accoreconsole
         /// </summary>
         public static string GetAutoCADKeyName()
         {
-            RegistryKey cUrrentUser = Registry.CurrentUser;
-            RegistryKey registryKey = cUrrentUser.OpenSubKey("Software\\Autodesk\\AutoCAD");
-            string text = registryKey.GetValue("CurVer").ToString();
-            if (text == null)
+            RegistryKey currentUser = Registry.CurrentUser;
+            RegistryKey registryKey = currentUser.OpenSubKey("Software\\Autodesk\\AutoCAD");
+            string release = registryKey.GetValue("CurVer").ToString();
+            if (release == null)
             {
                 return "";
             }
-            RegistryKey registryKey2 = registryKey.OpenSubKey(text);
-            string text2 = registryKey2.GetValue("CurVer").ToString();
-            RegistryKey registryKey3 = registryKey2.OpenSubKey(text2);
+            RegistryKey releaseKey = registryKey.OpenSubKey(release);
+            string product = releaseKey.GetValue("CurVer").ToString();
+            RegistryKey productKey = releaseKey.OpenSubKey(product);
             // Name begins with "HKEY_CURRENT_USER\". Removing the hive name plus one backslash
             // leaves a path starting "Software\Autodesk\AutoCAD\".
-            return registryKey3.Name.Substring(cUrrentUser.Name.Length + 1);
+            return productKey.Name.Substring(currentUser.Name.Length + 1);
         }
 
         /// <summary>
@@ -298,9 +286,8 @@ namespace accoreconsole
         public static RegistryKey GetRegistryKey(string keyPath)
         {
             RegistryKey registryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
-            bool flag = !string.IsNullOrEmpty(keyPath);
             RegistryKey result;
-            if (flag)
+            if (!string.IsNullOrEmpty(keyPath))
             {
                 result = registryKey.OpenSubKey(keyPath);
             }
@@ -313,48 +300,46 @@ namespace accoreconsole
 
         public static string UnicodeToString(uint code)
         {
-            string text = string.Format("{0}{1}", "\\u", code.ToString("X4").Substring(code.ToString("X4").Length - 4, 4));
-            string text2 = "";
-            string str = text;
-            for (int i = 0; i <= text.Length / 6 - 1; i++)
+            string escaped = string.Format("{0}{1}", "\\u", code.ToString("X4").Substring(code.ToString("X4").Length - 4, 4));
+            string result = "";
+            string rest = escaped;
+            for (int i = 0; i <= escaped.Length / 6 - 1; i++)
             {
-                string str2 = "";
-                str2 = str.Substring(0, 6).Substring(2);
-                str = str.Substring(6);
-                byte[] array = new byte[2];
+                string hex = rest.Substring(0, 6).Substring(2);
+                rest = rest.Substring(6);
+                byte[] bytes = new byte[2];
                 // Encoding.Unicode is little-endian, so the high byte goes to index 1 and the low
                 // byte to index 0.
-                array[1] = byte.Parse(int.Parse(str2.Substring(0, 2), System.Globalization.NumberStyles.HexNumber).ToString());
-                array[0] = byte.Parse(int.Parse(str2.Substring(2, 2), System.Globalization.NumberStyles.HexNumber).ToString());
-                text2 += Encoding.Unicode.GetString(array);
+                bytes[1] = byte.Parse(int.Parse(hex.Substring(0, 2), System.Globalization.NumberStyles.HexNumber).ToString());
+                bytes[0] = byte.Parse(int.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber).ToString());
+                result += Encoding.Unicode.GetString(bytes);
             }
-            return text2;
+            return result;
         }
 
         public static string UnicodeToString(string srcText)
         {
-            string text = "";
-            string str = srcText;
+            string result = "";
+            string rest = srcText;
             for (int i = 0; i <= srcText.Length / 6 - 1; i++)
             {
-                string str2 = "";
-                str2 = str.Substring(0, 6).Substring(2);
-                str = str.Substring(6);
-                byte[] array = new byte[2];
-                array[1] = byte.Parse(int.Parse(str2.Substring(0, 2), System.Globalization.NumberStyles.HexNumber).ToString());
-                array[0] = byte.Parse(int.Parse(str2.Substring(2, 2), System.Globalization.NumberStyles.HexNumber).ToString());
-                text += Encoding.Unicode.GetString(array);
+                string hex = rest.Substring(0, 6).Substring(2);
+                rest = rest.Substring(6);
+                byte[] bytes = new byte[2];
+                bytes[1] = byte.Parse(int.Parse(hex.Substring(0, 2), System.Globalization.NumberStyles.HexNumber).ToString());
+                bytes[0] = byte.Parse(int.Parse(hex.Substring(2, 2), System.Globalization.NumberStyles.HexNumber).ToString());
+                result += Encoding.Unicode.GetString(bytes);
             }
-            return text;
+            return result;
         }
 
         public static string StringToUnicode(string s)
         {
-            char[] array = s.ToCharArray();
+            char[] chars = s.ToCharArray();
             StringBuilder stringBuilder = new StringBuilder();
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < chars.Length; i++)
             {
-                byte[] bytes = Encoding.Unicode.GetBytes(array[i].ToString());
+                byte[] bytes = Encoding.Unicode.GetBytes(chars[i].ToString());
                 stringBuilder.Append(string.Format("\\u{0:X2}{1:X2}", bytes[1], bytes[0]));
             }
             return stringBuilder.ToString();
@@ -362,152 +347,141 @@ namespace accoreconsole
 
         public static double AngToRad(double angle)
         {
-            return angle * 3.141592653589793 / 180.0;
+            return angle * Math.PI / 180.0;
         }
 
         public static double RadToAng(double rad)
         {
-            return rad * 180.0 / 3.141592653589793;
+            return rad * 180.0 / Math.PI;
         }
 
         /// <summary>
         /// Intersection of the two infinite lines through the given points, in the XY plane only; Z
-        /// is ignored. Bit 1 of num marks the first line as not vertical, bit 2 the second.
+        /// is ignored. Bit 1 of slopeMask marks the first line as not vertical, bit 2 the second.
         /// </summary>
         public static Point GetIntersection(Point3d lineFirstStar, Point3d lineFirstEnd, Point3d lineSecondStar, Point3d lineSecondEnd)
         {
-            double val = 0.0;
-            double val2 = 0.0;
-            int num = 0;
+            double firstSlope = 0.0;
+            double secondSlope = 0.0;
+            int slopeMask = 0;
             if (lineFirstStar.X != lineFirstEnd.X)
             {
-                val = (lineFirstEnd.Y - lineFirstStar.Y) / (lineFirstEnd.X - lineFirstStar.X);
-                num |= 1;
+                firstSlope = (lineFirstEnd.Y - lineFirstStar.Y) / (lineFirstEnd.X - lineFirstStar.X);
+                slopeMask |= 1;
             }
             if (lineSecondStar.X != lineSecondEnd.X)
             {
-                val2 = (lineSecondEnd.Y - lineSecondStar.Y) / (lineSecondEnd.X - lineSecondStar.X);
-                num |= 2;
+                secondSlope = (lineSecondEnd.Y - lineSecondStar.Y) / (lineSecondEnd.X - lineSecondStar.X);
+                slopeMask |= 2;
             }
-            switch (num)
+            switch (slopeMask)
             {
                 // Both lines vertical. Like the equal-slope case below, this returns (0, 0), which
                 // callers cannot tell apart from a real intersection at the origin.
                 case 0:
                     {
-                        double x = lineFirstStar.X;
-                        double x2 = lineSecondStar.X;
                         return new Point(0.0, 0.0);
                     }
                 // Only the second line is vertical: it fixes x, and y comes from the first line's
                 // slope.
                 case 1:
                     {
-                        double x3 = lineSecondStar.X;
-                        double y = (lineFirstStar.X - x3) * -val + lineFirstStar.Y;
-                        return new Point(x3, y);
+                        double x = lineSecondStar.X;
+                        double y = (lineFirstStar.X - x) * -firstSlope + lineFirstStar.Y;
+                        return new Point(x, y);
                     }
                 // Only the first line is vertical; y comes from the second line.
                 case 2:
                     {
-                        double x4 = lineFirstStar.X;
-                        double y2 = (lineSecondStar.X - x4) * -val2 + lineSecondStar.Y;
-                        return new Point(x4, y2);
+                        double x = lineFirstStar.X;
+                        double y = (lineSecondStar.X - x) * -secondSlope + lineSecondStar.Y;
+                        return new Point(x, y);
                     }
                 case 3:
                     {
-                        bool flag = val == val2;
-                        if (flag)
+                        if (firstSlope == secondSlope)
                         {
                             return new Point(0.0, 0.0);
                         }
-                        // Solves val·(x − x1) + y1 = val2·(x − x2) + y2 for x. Example: lines
-                        // through (0,0),(1,1) and (0,2),(2,0) give val 1, val2 −1, x = 2 / 2 = 1,
-                        // y = 1.
-                        double x5 = (val * lineFirstStar.X - val2 * lineSecondStar.X - lineFirstStar.Y + lineSecondStar.Y) / (val - val2);
-                        double y3 = val * x5 - val * lineFirstStar.X + lineFirstStar.Y;
-                        return new Point(x5, y3);
+                        // Solves firstSlope·(x − x1) + y1 = secondSlope·(x − x2) + y2 for x. Example:
+                        // lines through (0,0),(1,1) and (0,2),(2,0) give firstSlope 1, secondSlope −1,
+                        // x = 2 / 2 = 1, y = 1.
+                        double x = (firstSlope * lineFirstStar.X - secondSlope * lineSecondStar.X - lineFirstStar.Y + lineSecondStar.Y) / (firstSlope - secondSlope);
+                        double y = firstSlope * x - firstSlope * lineFirstStar.X + lineFirstStar.Y;
+                        return new Point(x, y);
                     }
                 default:
                     {
-                        Point result = new Point(0.0, 0.0);
-                        return result;
+                        return new Point(0.0, 0.0);
                     }
             }
         }
 
         /// <summary>
         /// Shifts segment preVp→vp sideways by offset and writes the shifted end points with Z 0.
-        /// num is the angle of the vector from vp back to preVp, in [0, 2π). It is built per
-        /// quadrant because Math.Atan alone covers only (−π/2, π/2). The shift runs along num +
+        /// angle is the direction of the vector from vp back to preVp, in [0, 2π). It is built per
+        /// quadrant because Math.Atan alone covers only (−π/2, π/2). The shift runs along angle +
         /// π/2, which is to the right of travel from preVp to vp when offset is positive. Example:
         /// preVp (0,0), vp (10,0), offset 2 gives (0,−2) and (10,−2).
         /// </summary>
         public static void GetVerticalParallelLinePoint(Point3d preVp, Point3d vp, double offset, ref Point3d lineStar, ref Point3d lineEnd)
         {
-            double num = 0.0;
-            bool flag = preVp.X == vp.X;
-            if (flag)
+            double angle = 0.0;
+            if (preVp.X == vp.X)
             {
-                bool flag2 = preVp.Y > vp.Y;
-                if (flag2)
+                if (preVp.Y > vp.Y)
                 {
-                    num = 1.5707963267948966;
+                    angle = 1.5707963267948966;
                 }
                 else
                 {
                     // Also taken when the two points coincide, which makes the shift point along
                     // +X.
-                    num = 4.71238898038469;
+                    angle = 4.71238898038469;
                 }
             }
             else
             {
-                bool flag3 = preVp.Y == vp.Y;
-                if (flag3)
+                if (preVp.Y == vp.Y)
                 {
-                    bool flag4 = preVp.X > vp.X;
-                    if (flag4)
+                    if (preVp.X > vp.X)
                     {
-                        num = 0.0;
+                        angle = 0.0;
                     }
                     else
                     {
-                        num = 3.141592653589793;
+                        angle = Math.PI;
                     }
                 }
                 else
                 {
-                    double num2 = Math.Atan((double)(vp.Y - preVp.Y) / (vp.X - preVp.X));
-                    bool flag5 = preVp.X < vp.X && preVp.Y > vp.Y;
-                    if (flag5)
+                    double atan = Math.Atan((vp.Y - preVp.Y) / (vp.X - preVp.X));
+                    if (preVp.X < vp.X && preVp.Y > vp.Y)
                     {
-                        num = num2 + 3.141592653589793;
+                        angle = atan + Math.PI;
                     }
                     else
                     {
-                        bool flag6 = preVp.X < vp.X && preVp.Y < vp.Y;
-                        if (flag6)
+                        if (preVp.X < vp.X && preVp.Y < vp.Y)
                         {
-                            num = num2 + 3.141592653589793;
+                            angle = atan + Math.PI;
                         }
                         else
                         {
-                            bool flag7 = preVp.X > vp.X && preVp.Y < vp.Y;
-                            if (flag7)
+                            if (preVp.X > vp.X && preVp.Y < vp.Y)
                             {
-                                num = num2 + 6.283185307179586;
+                                angle = atan + 6.283185307179586;
                             }
                             else
                             {
-                                num = num2;
+                                angle = atan;
                             }
                         }
                     }
                 }
             }
-            lineStar = new Point3d(Math.Cos(num + 1.5707963267948966) * offset + preVp.X, Math.Sin(num + 1.5707963267948966) * offset + preVp.Y, 0.0);
-            lineEnd = new Point3d(Math.Cos(num + 1.5707963267948966) * offset + vp.X, Math.Sin(num + 1.5707963267948966) * offset + vp.Y, 0.0);
+            lineStar = new Point3d(Math.Cos(angle + 1.5707963267948966) * offset + preVp.X, Math.Sin(angle + 1.5707963267948966) * offset + preVp.Y, 0.0);
+            lineEnd = new Point3d(Math.Cos(angle + 1.5707963267948966) * offset + vp.X, Math.Sin(angle + 1.5707963267948966) * offset + vp.Y, 0.0);
         }
 
         /// <summary>
@@ -522,21 +496,20 @@ namespace accoreconsole
 
             try
             {
-                string text = System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("windir"), "Fonts");
-                string text2 = SearchFontInDirectory(text, fontname);
+                string windowsFontsDir = System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("windir"), "Fonts");
+                string found = SearchFontInDirectory(windowsFontsDir, fontname);
                 
 
                 string filepath = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 string fontpath = System.IO.Path.Combine(filepath, "Fonts");
 
-                if (!string.IsNullOrEmpty(text2))
+                if (!string.IsNullOrEmpty(found))
                 {
-                    return text2;
+                    return found;
                 }
                 else
                 {
-                    string text3 = SearchFontInDirectory(fontpath, fontname);
-                    return text3;
+                    return SearchFontInDirectory(fontpath, fontname);
                 }
             }
             catch (Exception ex)
@@ -549,9 +522,8 @@ namespace accoreconsole
         private static string SearchFontInDirectory(string directoryPath, string fontname)
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(directoryPath);
-            bool flag = !directoryInfo.Exists;
             string result;
-            if (flag)
+            if (!directoryInfo.Exists)
             {
                 result = "";
             }
@@ -560,8 +532,7 @@ namespace accoreconsole
                 // Only top-level .ttf files are compared; .ttc and .otf files are never read.
                 foreach (FileInfo fileInfo in directoryInfo.GetFiles("*.ttf", SearchOption.TopDirectoryOnly))
                 {
-                    bool flag2 = fileInfo.Exists && fontname.Equals(GetFontName(fileInfo.FullName), StringComparison.OrdinalIgnoreCase);
-                    if (flag2)
+                    if (fileInfo.Exists && fontname.Equals(GetFontName(fileInfo.FullName), StringComparison.OrdinalIgnoreCase))
                     {
                         return fileInfo.Name;
                     }
@@ -583,13 +554,11 @@ namespace accoreconsole
             {
                 using (PrivateFontCollection privateFontCollection = new PrivateFontCollection())
                 {
-                    bool flag = fontFileName.EndsWith(".ttf", StringComparison.OrdinalIgnoreCase);
-                    if (flag)
+                    if (fontFileName.EndsWith(".ttf", StringComparison.OrdinalIgnoreCase))
                     {
                         privateFontCollection.AddFontFile(fontFileName);
                     }
-                    bool flag2 = privateFontCollection.Families.Length != 0;
-                    if (flag2)
+                    if (privateFontCollection.Families.Length != 0)
                     {
                         return privateFontCollection.Families[0].Name;
                     }
@@ -715,16 +684,14 @@ namespace accoreconsole
         {
             using RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Fonts", false);
             string[] valueNames = registryKey.GetValueNames();
-            string[] array = valueNames;
             int i = 0;
-            while (i < array.Length)
+            while (i < valueNames.Length)
             {
-                string text = array[i];
-                bool flag = text == fontName + " (TrueType)";
+                string valueName = valueNames[i];
                 string result;
-                if (flag)
+                if (valueName == fontName + " (TrueType)")
                 {
-                    result = registryKey.GetValue(text).ToString();
+                    result = registryKey.GetValue(valueName).ToString();
                 }
                 else
                 {
@@ -745,25 +712,22 @@ namespace accoreconsole
         {
             List<string> list = new List<string>();
             MatchCollection matchCollection = regex.Matches(target);
-            int num = 0;
+            int pieceStart = 0;
             foreach (Match match in matchCollection)
             {
-                bool flag = match.Index != num;
-                if (flag)
+                if (match.Index != pieceStart)
                 {
-                    list.Add(target.Substring(num, match.Index - num));
+                    list.Add(target.Substring(pieceStart, match.Index - pieceStart));
                 }
-                num = match.Index + match.Length;
-                bool flag2 = isIncludeMatch;
-                if (flag2)
+                pieceStart = match.Index + match.Length;
+                if (isIncludeMatch)
                 {
                     list.Add(match.Value);
                 }
             }
-            bool flag3 = target.Length > num;
-            if (flag3)
+            if (target.Length > pieceStart)
             {
-                list.Add(target.Substring(num));
+                list.Add(target.Substring(pieceStart));
             }
             return list.ToArray();
         }
@@ -775,44 +739,40 @@ namespace accoreconsole
         /// </summary>
         public static double CalculateCenterAngle(Point3d first, Point3d last)
         {
-            double num = 0.0;
-            double num2 = 0.0;
-            double num3 = first.X - last.X;
-            double num4 = Math.Sqrt(num3 * num3 + (first.Y - last.Y) * (first.Y - last.Y));
-            bool flag = first.X >= last.X && first.Y >= last.Y;
-            if (flag)
+            double xAngle = 0.0;
+            double result = 0.0;
+            double dx = first.X - last.X;
+            double distance = Math.Sqrt(dx * dx + (first.Y - last.Y) * (first.Y - last.Y));
+            if (first.X >= last.X && first.Y >= last.Y)
             {
-                num = Math.Acos(num3 / num4) * 180.0 / 3.141592653589793;
-                num2 = -90.0 + num;
+                xAngle = Math.Acos(dx / distance) * 180.0 / Math.PI;
+                result = -90.0 + xAngle;
             }
             else
             {
-                bool flag2 = first.X >= last.X && first.Y <= last.Y;
-                if (flag2)
+                if (first.X >= last.X && first.Y <= last.Y)
                 {
-                    num = Math.Acos(num3 / num4) * 180.0 / 3.141592653589793;
-                    num2 = -(num + 90.0);
+                    xAngle = Math.Acos(dx / distance) * 180.0 / Math.PI;
+                    result = -(xAngle + 90.0);
                 }
                 else
                 {
-                    bool flag3 = first.X <= last.X && first.Y < last.Y;
-                    if (flag3)
+                    if (first.X <= last.X && first.Y < last.Y)
                     {
-                        num = Math.Acos(-num3 / num4) * 180.0 / 3.141592653589793;
-                        num2 = num + 90.0;
+                        xAngle = Math.Acos(-dx / distance) * 180.0 / Math.PI;
+                        result = xAngle + 90.0;
                     }
                     else
                     {
-                        bool flag4 = first.X <= last.X && first.Y >= last.Y;
-                        if (flag4)
+                        if (first.X <= last.X && first.Y >= last.Y)
                         {
-                            num = Math.Acos(-num3 / num4) * 180.0 / 3.141592653589793;
-                            num2 = 90.0 - num;
+                            xAngle = Math.Acos(-dx / distance) * 180.0 / Math.PI;
+                            result = 90.0 - xAngle;
                         }
                     }
                 }
             }
-            return num2;
+            return result;
         }
 
         /// <summary>
@@ -821,18 +781,16 @@ namespace accoreconsole
         /// </summary>
         public static int GetArcDirection(Point3d lnSt, Point3d lnEt, Point3d Aip)
         {
-            double x = lnSt.X;
-            double y = lnSt.Y;
-            double x2 = lnEt.X;
-            double y2 = lnEt.Y;
-            double x3 = Aip.X;
-            double y3 = Aip.Y;
-            bool flag = (x - x3) * (y2 - y3) - (y - y3) * (x2 - x3) > 0.0;
+            double startX = lnSt.X;
+            double startY = lnSt.Y;
+            double endX = lnEt.X;
+            double endY = lnEt.Y;
+            double aipX = Aip.X;
+            double aipY = Aip.Y;
             int result;
-            if (flag)
+            if ((startX - aipX) * (endY - aipY) - (startY - aipY) * (endX - aipX) > 0.0)
             {
-                bool flag2 = Tools.CalculateCenterAngle(lnEt, Aip) < 180.0;
-                if (flag2)
+                if (Tools.CalculateCenterAngle(lnEt, Aip) < 180.0)
                 {
                     result = 0;
                 }
@@ -843,8 +801,7 @@ namespace accoreconsole
             }
             else
             {
-                bool flag3 = Tools.CalculateCenterAngle(lnEt, Aip) < 180.0;
-                if (flag3)
+                if (Tools.CalculateCenterAngle(lnEt, Aip) < 180.0)
                 {
                     result = 1;
                 }
@@ -920,10 +877,10 @@ namespace accoreconsole
         /// </summary>
         public static double GetMaxDistance(Box boundingBox)
         {
-            double num = boundingBox.Min.X - boundingBox.Max.X;
-            double num2 = boundingBox.Min.Y - boundingBox.Max.Y;
-            double num3 = boundingBox.Min.Z - boundingBox.Max.Z;
-            return Math.Sqrt(num * num + num2 * num2 + num3 * num3);
+            double dx = boundingBox.Min.X - boundingBox.Max.X;
+            double dy = boundingBox.Min.Y - boundingBox.Max.Y;
+            double dz = boundingBox.Min.Z - boundingBox.Max.Z;
+            return Math.Sqrt(dx * dx + dy * dy + dz * dz);
         }
 
         /// <summary>
