@@ -231,7 +231,7 @@ namespace MiriLin.Common
                 StreamWriter sw = new StreamWriter(fs);
 
                 ErrorModel emod = new ErrorModel();
-                emod.code = errorCode.ToString() ?? "";
+                emod.code = errorCode.ToString();
                 // Codes 1 and 2 get fixed Korean messages. Any other code leaves msg null in the
                 // JSON.
                 if (errorCode == 1) {

@@ -10,12 +10,12 @@ namespace accoreconsole
         /// Returns null when the file does not exist. Malformed JSON makes JsonConvert throw. The
         /// file is read as UTF-8.
         /// </summary>
-        public static Config GetConfigModel(string configJson)
+        public static Config GetConfigModel(string configPath)
         {
             //读取JSON文件
-            if (File.Exists(configJson))
+            if (File.Exists(configPath))
             {
-                string body = File.ReadAllText(configJson, Encoding.UTF8);
+                string body = File.ReadAllText(configPath, Encoding.UTF8);
                 return JsonConvert.DeserializeObject<Config>(body);
 
             }

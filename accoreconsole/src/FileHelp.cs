@@ -112,22 +112,22 @@ namespace accoreconsole
             // per day, e.g. the 5th goes to <yyyyMM>\rizhi05.log. Exceptions are not caught and
             // reach the caller.
             string subPath = AssemblyDirectory + "\\" + DateTime.Now.ToString("yyyyMM");
-            string str = "rizhi" + DateTime.Now.ToString("dd") + ".log";
-            str = subPath + "\\" + str;
+            string logFile = "rizhi" + DateTime.Now.ToString("dd") + ".log";
+            logFile = subPath + "\\" + logFile;
             if (!Directory.Exists(subPath))
             {
                 Directory.CreateDirectory(subPath);
             }
             FileStream wFileStream;
-            if (File.Exists(str))
+            if (File.Exists(logFile))
             {
                 // Each open takes write access with read-only sharing, so two concurrent calls can
                 // fail with IOException.
-                wFileStream = new FileStream(str, FileMode.Append, FileAccess.Write);
+                wFileStream = new FileStream(logFile, FileMode.Append, FileAccess.Write);
             }
             else
             {
-                wFileStream = new FileStream(str, FileMode.Create, FileAccess.Write);
+                wFileStream = new FileStream(logFile, FileMode.Create, FileAccess.Write);
             }
             StreamWriter mStreamWriter = new StreamWriter(wFileStream);
             mStreamWriter.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss") + "   ---   \r\n" + strLog);

@@ -75,12 +75,12 @@ namespace accoreconsole
             if (CommonVariables.cadisCesiumDB)
             {
                 return string.Format("insert into model_tree(glid,pGlid,level,name,externalId,groupname) values('{0}','{1}',{2},'{3}','{4}','{5}');",
-                       glid.Replace(";", "\\u003B").Replace("'", "''"), layerId.ToString().Replace(";", "\\u003B").Replace("'", "''"), 2, glid.Replace(";", "\\u003B").Replace("'", "''"), glid.Replace(";", "\\u003B").Replace("'", "''"),layerName.Replace(";", "\\u003B").Replace("'", "''"));
+                       glid.Replace(";", "\\u003B").Replace("'", "''"), layerId.Replace(";", "\\u003B").Replace("'", "''"), 2, glid.Replace(";", "\\u003B").Replace("'", "''"), glid.Replace(";", "\\u003B").Replace("'", "''"),layerName.Replace(";", "\\u003B").Replace("'", "''"));
             }
             else
             {
                 return string.Format("insert into CADmodel_tree(glid,pGlid,level,name,externalId,groupname,modelName) values('{0}','{1}',{2},'{3}','{4}','{5}','{6}');",
-                       glid.Replace(";", "\\u003B").Replace("'", "''"), layerId.ToString().Replace(";", "\\u003B").Replace("'", "''"), 2, glid.Replace(";", "\\u003B").Replace("'", "''"), glid.Replace(";", "\\u003B").Replace("'", "''"), layerName.Replace(";", "\\u003B").Replace("'", "''"), EscapeSql(CommonVariables.dwgFileName));
+                       glid.Replace(";", "\\u003B").Replace("'", "''"), layerId.Replace(";", "\\u003B").Replace("'", "''"), 2, glid.Replace(";", "\\u003B").Replace("'", "''"), glid.Replace(";", "\\u003B").Replace("'", "''"), layerName.Replace(";", "\\u003B").Replace("'", "''"), EscapeSql(CommonVariables.dwgFileName));
             
             }
         }

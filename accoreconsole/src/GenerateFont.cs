@@ -292,7 +292,7 @@ namespace accoreconsole
             cache[fileName] = result;
             return result;
         }
-        private void ShxAndTTFFontExport(List<string> _ExportShxAndTTFFontList)
+        private void ShxAndTTFFontExport(List<string> exportFontList)
         {
             // 增加系统字体的字符忽略缓存
             StringBuilder wordlist = new StringBuilder();
@@ -320,22 +320,22 @@ namespace accoreconsole
             }
 
             // 批量处理字体文件
-            foreach (var exportFiles in _ExportShxAndTTFFontList)
+            foreach (var fontFileName in exportFontList)
             {
-                string fontKey = Tools.CommonVariables.dwgFileName + exportFiles;
+                string fontKey = Tools.CommonVariables.dwgFileName + fontFileName;
 
                 // Any name containing "shx" takes the SHX reader. A failed SHX read still stores
                 // an empty list under its key.
-                if (exportFiles.Contains("shx"))
+                if (fontFileName.Contains("shx"))
                 {
                     // A null result is stored as an empty list, so every SHX font has a key.
-                    var strlist = GetShxContent(exportFiles) ?? new List<string>();
+                    var strlist = GetShxContent(fontFileName) ?? new List<string>();
                     _DicFonts[fontKey] = strlist.Count > 0 ? strlist : new List<string>();
                 }
                 else
                 {
                     // null means no word list, no file, or a read error.
-                    var strlist = GetTTFContent(exportFiles);
+                    var strlist = GetTTFContent(fontFileName);
                     if (strlist != null && strlist.Count > 0)
                     {
                         _DicFonts[fontKey] = strlist;
@@ -368,7 +368,6 @@ namespace accoreconsole
                 {
                     return null;
                 }
-                string ignoreWords = Tools.CommonVariables.wordLits[fontName];
                 List<string> list = new List<string>();
                 FileInfo fileInfo = Tools.GetAutoCadFontFileInfo(fontName);
                 string fontPath = fileInfo.FullName;
@@ -377,7 +376,7 @@ namespace accoreconsole
                 {
                     return null;
                 }
-                Typography.OpenFont.Typeface simsun = GetTTFTypeface("malgun.ttf");
+                Typography.OpenFont.Typeface hangulTypeface = GetTTFTypeface("malgun.ttf");
                 using (FileStream fs = new FileStream(fontPath, FileMode.Open, FileAccess.Read))
                 {
                     Typography.OpenFont.OpenFontReader openFontReader = new Typography.OpenFont.OpenFontReader();
@@ -398,18 +397,18 @@ namespace accoreconsole
                         {
                             int unicode = (int)item;
                             string uniCodeValue = string.Concat(char.ConvertFromUtf32(unicode).Select(c => "\\u" + ((int)c).ToString("X4")));//Unicode编码, as a surrogate pair above the basic plane
-                            var isChn = (unicode >= 0xAC00 && unicode <= 0xD7AF) || // 韩文音节范围
+                            var isHangul = (unicode >= 0xAC00 && unicode <= 0xD7AF) || // 韩文音节范围
                             (unicode >= 0x1100 && unicode <= 0x11FF) || // 韩文Jamo范围
                             (unicode >= 0x3130 && unicode <= 0x318F); // 韩文兼容Jamo范围
                             //查找字符 ,字体中是否存在
                             ushort glyphIndex = typeface.GetGlyphIndex(unicode);
                             ushort glyphwidth = typeface.GetAdvanceWidthFromGlyphIndex(glyphIndex);
                             Typography.OpenFont.Glyph glyph = typeface.GetGlyph(glyphIndex);
-                            if (glyphIndex == 0 && isChn)
+                            if (glyphIndex == 0 && isHangul)
                             {
-                                glyphIndex = simsun.GetGlyphIndex(unicode);
-                                glyphwidth = simsun.GetAdvanceWidthFromGlyphIndex(glyphIndex);
-                                glyph = simsun.GetGlyph(glyphIndex);
+                                glyphIndex = hangulTypeface.GetGlyphIndex(unicode);
+                                glyphwidth = hangulTypeface.GetAdvanceWidthFromGlyphIndex(glyphIndex);
+                                glyph = hangulTypeface.GetGlyph(glyphIndex);
                             }
                             if (glyph != null && glyphIndex > 0)
                             {
@@ -444,41 +443,41 @@ namespace accoreconsole
                                         foreach (GlyphPointFList glyphPointF in glyphPointFLists)
                                         {
                                             double Distance = 0;
-                                            var flag = CalculateClockDirection(glyphPointF.glyphPointList, ref Distance);
+                                            var isClockwise = CalculateClockDirection(glyphPointF.glyphPointList, ref Distance);
                                             // IsClockwise comes from the contour whose nearest
                                             // point is closest to the origin. A MinDistance of 0
                                             // means no contour has been measured yet.
                                             if (MinDistance > Distance || MinDistance == 0)
                                             {
                                                 MinDistance = Distance;
-                                                dTTFGlyph.IsClockwise = flag;
+                                                dTTFGlyph.IsClockwise = isClockwise;
                                             }
                                         }
                                     }
 
-                                    foreach (var item1 in GetPath(glyphPointFLists).commands)
+                                    foreach (var command in GetPath(glyphPointFLists).commands)
                                     {
-                                        if (item1.type.ToLower() == "c")
+                                        if (command.type.ToLower() == "c")
                                         {
-                                            item1.type = "b";
+                                            command.type = "b";
                                         }
-                                        dTTFGlyph.o = dTTFGlyph.o + item1.type.ToLower() + " ";
-                                        if (item1.x != null && item1.y != null)
+                                        dTTFGlyph.o = dTTFGlyph.o + command.type.ToLower() + " ";
+                                        if (command.x != null && command.y != null)
                                         {
                                             // In the output string, "q" is followed by the end
                                             // point, then the control point. Coordinates are
                                             // scaled and rounded half away from zero.
-                                            dTTFGlyph.o = dTTFGlyph.o + Math.Round(item1.x.Value * scale, MidpointRounding.AwayFromZero).ToString() + " " + Math.Round(item1.y.Value * scale, MidpointRounding.AwayFromZero).ToString() + " ";
+                                            dTTFGlyph.o = dTTFGlyph.o + Math.Round(command.x.Value * scale, MidpointRounding.AwayFromZero).ToString() + " " + Math.Round(command.y.Value * scale, MidpointRounding.AwayFromZero).ToString() + " ";
                                         }
                                         /*a_x_1,a_y_1*/
-                                        if (item1.x1 != null && item1.y1 != null)
+                                        if (command.x1 != null && command.y1 != null)
                                         {
-                                            dTTFGlyph.o = dTTFGlyph.o + Math.Round(item1.x1.Value * scale, MidpointRounding.AwayFromZero).ToString() + " " + Math.Round(item1.y1.Value * scale, MidpointRounding.AwayFromZero).ToString() + " ";
+                                            dTTFGlyph.o = dTTFGlyph.o + Math.Round(command.x1.Value * scale, MidpointRounding.AwayFromZero).ToString() + " " + Math.Round(command.y1.Value * scale, MidpointRounding.AwayFromZero).ToString() + " ";
                                         }
                                         /*a_x_2,a_y_2*/
-                                        if (item1.x2 != null && item1.y2 != null)
+                                        if (command.x2 != null && command.y2 != null)
                                         {
-                                            dTTFGlyph.o = dTTFGlyph.o + Math.Round(item1.x2.Value * scale, MidpointRounding.AwayFromZero).ToString() + " " + Math.Round(item1.y2.Value * scale, MidpointRounding.AwayFromZero).ToString() + " ";
+                                            dTTFGlyph.o = dTTFGlyph.o + Math.Round(command.x2.Value * scale, MidpointRounding.AwayFromZero).ToString() + " " + Math.Round(command.y2.Value * scale, MidpointRounding.AwayFromZero).ToString() + " ";
                                         }
                                     }
                                     if (!ttfGlyphs.ContainsKey(uniCodeValue))
@@ -565,12 +564,7 @@ namespace accoreconsole
                 {
                     Typography.OpenFont.OpenFontReader openFontReader = new Typography.OpenFont.OpenFontReader();
                     //加载字体.ttf字体
-                    Typography.OpenFont.Typeface typeface = openFontReader.Read(fs);
-                    if (typeface != null)
-                    {
-                        return typeface;
-                    }
-                    return null;
+                    return openFontReader.Read(fs);
                 }
             }
             catch (Exception ex)
@@ -579,7 +573,7 @@ namespace accoreconsole
                 return null;
             }
         }
-        internal Typography.OpenFont.Glyph GetTTFGlyph(Typeface typeface, int item)
+        internal Typography.OpenFont.Glyph GetTTFGlyph(Typeface typeface, int unicode)
         {
             if (typeface != null)
             {
@@ -594,7 +588,6 @@ namespace accoreconsole
                 //判断 字体字形的单位大小
                 double scale = typeface.UnitsPerEm > 0 ? 100000d / (typeface.UnitsPerEm * 72) : 100000d / (2048 * 72);
 
-                int unicode = item;
                 string uniCodeValue = "\\u" + unicode.ToString("X4").Substring((unicode.ToString("X4").Length - 4), 4);//Unicode编码 
                                                                                                                       //查找字符 ,字体中是否存在
                 ushort glyphIndex = typeface.GetGlyphIndex(unicode);
@@ -629,11 +622,10 @@ namespace accoreconsole
                 }
                 //计算每个点到原点的距离，记录到最小的一个点
                 GlyphPointF zeroPoint = new GlyphPointF(0.0f, 0.0f, false);
-                var temp = Math.Sqrt(Math.Abs(p.X - zeroPoint.X) * Math.Abs(p.X - zeroPoint.X) + Math.Abs(p.Y - zeroPoint.Y) * Math.Abs(p.Y - zeroPoint.Y));
-                if (temp < distance || distance == 0)
+                var pointDistance = Math.Sqrt(Math.Abs(p.X - zeroPoint.X) * Math.Abs(p.X - zeroPoint.X) + Math.Abs(p.Y - zeroPoint.Y) * Math.Abs(p.Y - zeroPoint.Y));
+                if (pointDistance < distance || distance == 0)
                 {
-                    distance = temp;
-                    var minPoint = p;
+                    distance = pointDistance;
                 }
                    
             }
@@ -660,9 +652,9 @@ namespace accoreconsole
                 dArea += (p1.X - p0.X) * (p1.Y + p0.Y);
             }
 
-            GlyphPointF varCoorFirstDot = points[nCount - 1];
-            GlyphPointF varCoorLastDot = points[0];
-            dArea += (varCoorLastDot.X - varCoorFirstDot.X) * (varCoorLastDot.Y + varCoorFirstDot.Y);
+            GlyphPointF lastPoint = points[nCount - 1];
+            GlyphPointF firstPoint = points[0];
+            dArea += (firstPoint.X - lastPoint.X) * (firstPoint.Y + lastPoint.Y);
             return dArea >= 0;
         }
 
@@ -680,8 +672,8 @@ namespace accoreconsole
                 glyphPointFs.Add(point);
                 if (endpoints.Length > 0)
                 {
-                    var endpoint = endpoints.Where(p => p == i).Count();
-                    if (endpoint > 0)
+                    var endpointCount = endpoints.Where(p => p == i).Count();
+                    if (endpointCount > 0)
                     {
                         glyphPoints.Add(new GlyphPointFList()
                         {
@@ -701,7 +693,6 @@ namespace accoreconsole
         public List<TTFCommandsModel> GetCommands(List<GlyphPointF> points)
         {
             List<TTFCommandsModel> pathCommands = new List<TTFCommandsModel>();
-            GlyphPointF glyphPoint;
             // The path starts at the last point if it is on the curve, else at the first, else at
             // their midpoint.
             GlyphPointF curPoint = points[points.Count - 1];
@@ -737,7 +728,6 @@ namespace accoreconsole
 
             for (int i = 0; i < points.Count; i++)
             {
-                glyphPoint = curPoint;
                 curPoint = nextPoint;
                 // This wraps around so the last point pairs with the first and the contour closes.
                 nextPoint = points[(i + 1) % points.Count];
@@ -752,8 +742,6 @@ namespace accoreconsole
                 }
                 else
                 {
-                    GlyphPointF p0 = nextPoint;
-                    var midPoint = glyphPoint.onCurve;
                     if (!nextPoint.onCurve)
                     {
                         var center = new { x = (curPoint.X + nextPoint.X) * 0.5f, y = (curPoint.Y + nextPoint.Y) * 0.5f };
@@ -771,8 +759,8 @@ namespace accoreconsole
                         pathCommands.Add(new TTFCommandsModel()
                         {
                             type = "Q",
-                            x = p0.X,
-                            y = p0.Y,
+                            x = nextPoint.X,
+                            y = nextPoint.Y,
                             x1 = curPoint.X,
                             y1 = curPoint.Y
                         });
@@ -865,11 +853,10 @@ namespace accoreconsole
                     {
                         return null;
                     }
-                    shxTextReader = new ShxTextReader();
                     // 读取字体文件
                     shxTextReader.Read(fontPath);
                     // 里面包含的是全部字体信息
-                    List<int> hightlist = shxTextReader.GetList().ToList();
+                    List<int> codes = shxTextReader.GetList().ToList();
                     Dictionary<string, glyphs> Glyphs = new Dictionary<string, glyphs>();
                     string o = string.Empty;
                     double scall = 1;
@@ -877,31 +864,31 @@ namespace accoreconsole
                     string shxword = Tools.CommonVariables.wordLits[fontName];
                     List<int> fh = new List<int>();
                     List<double> ha = new List<double>();
-                    foreach (var item in hightlist)
+                    foreach (var code in codes)
                     {
-                        string uniCodeValue = shxTextReader.GetCodeValue(item);
-                        var model = Tools.UnicodeToString(uniCodeValue);
+                        string uniCodeValue = shxTextReader.GetCodeValue(code);
+                        var character = Tools.UnicodeToString(uniCodeValue);
 
-                        var isChn = Regex.IsMatch(Tools.UnicodeToString(model), @"[\u4E00-\u9FA5\uAC00-\uD7AF\u1100-\u11FF\u3130-\u318F]");
+                        var isCjk = Regex.IsMatch(Tools.UnicodeToString(character), @"[\u4E00-\u9FA5\uAC00-\uD7AF\u1100-\u11FF\u3130-\u318F]");
                         // Only characters that occur in the drawing's text for this font are
                         // exported.
-                        if (!shxword.Contains(model))
+                        if (!shxword.Contains(character))
                         {
-                            if (isChn)
+                            if (isCjk)
                             {
-                                shxword = shxword.Replace(model, "");
+                                shxword = shxword.Replace(character, "");
                             }
                             continue;
                         }
-                        if (isChn)
+                        if (isCjk)
                         {
                             // Once written, a CJK or Hangul character is removed from shxword. A
                             // later code that decodes to the same character then fails the
                             // Contains check and is not exported twice. Other characters stay in
                             // the list.
-                            shxword = shxword.Replace(model, "");
+                            shxword = shxword.Replace(character, "");
                         }
-                        var result = shxTextReader.ReadCode(item);
+                        var result = shxTextReader.ReadCode(code);
                         listpoints.Add(result.Box.Max);
                         listpoints.Add(result.Box.Min);
                         glyphs glyphs = new glyphs();
@@ -912,9 +899,9 @@ namespace accoreconsole
                         int pcount = 0;
                         StringBuilder sbString = new StringBuilder();
                         int nullfh = 0;
-                        foreach (var item1 in result.Pairs)
+                        foreach (var pair in result.Pairs)
                         {
-                            var ellPoint = item1.Value.EllipseCurve;
+                            var ellPoint = pair.Value.EllipseCurve;
                             if (ellPoint != null)
                             {
                                 if (pcount == 0)
@@ -929,7 +916,7 @@ namespace accoreconsole
                             }
                             else
                             {
-                                var Line = item1.Value.Line;
+                                var Line = pair.Value.Line;
                                 // Pairs whose Line equals (-1, -1, -1) and have no ellipse add
                                 // nothing to the outline.
                                 if (Line != new Point(-1, -1, -1))
@@ -942,7 +929,7 @@ namespace accoreconsole
                                     }
                                     // A point that is not written down is a pen move, "m".
                                     // Written-down points become line segments, "l".
-                                    if (!item1.Value.WriteDown)
+                                    if (!pair.Value.WriteDown)
                                     {
                                         if ((int)(Line.X * scall) != 0)
                                         {

@@ -9,20 +9,15 @@ namespace accoreconsole
         //写json文件
         public static void ThreadGeneratingJsonFile(FileContent file)
         {
-            FileContent fileContent = new FileContent()
-            {
-                content = file.content,
-                filePath = file.filePath
-            };
             // The content is written as given, unlike FileHelp.FileWriteLine(FileContent), which
             // serializes it to JSON first.
-            FileHelp.FileWriteLine(fileContent.content, fileContent.filePath);
+            FileHelp.FileWriteLine(file.content, file.filePath);
         }
 
 
-        public static void ThreadGeneratingDB(List<string> file)
+        public static void ThreadGeneratingDB(List<string> commandTexts)
         {
-            GenerateCadSqlDB.AddCommandTextDB(file);
+            GenerateCadSqlDB.AddCommandTextDB(commandTexts);
         }
     }
 }

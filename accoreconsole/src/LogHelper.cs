@@ -237,7 +237,7 @@ namespace accoreconsole
                 }
                 StreamWriter mStreamWriter = new StreamWriter(wFileStream);
                 ErrorModel errorModel = new ErrorModel();
-                errorModel.code = errorCode.ToString() ?? "";
+                errorModel.code = errorCode.ToString();
                 // Codes other than 1 and 2 leave msg null, which serializes as "msg":null.
                 if (errorCode == 1)
                 {
