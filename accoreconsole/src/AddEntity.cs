@@ -72,15 +72,14 @@ namespace accoreconsole
             List<DBText> dBTexts = new List<DBText>();
             GetMTextToDBText(ent, ref dBTexts);
 
-            foreach (Entity subEnt in dBTexts)
+            foreach (DBText subEnt in dBTexts)
             {
                 // Each exploded piece is disposed once converted; the DBText objects are not used
                 // after this loop.
                 using (subEnt)
                 {
-                    var colorIndex = GetCadColor(subEnt);
-                    extraAttributes.ColorIndex = colorIndex;
-                    cadEntityList.CadEntityByTexts.Add(CadEntityTextByDBText(subEnt as DBText, extraAttributes));
+                    extraAttributes.ColorIndex = GetCadColor(subEnt);
+                    cadEntityList.CadEntityByTexts.Add(CadEntityTextByDBText(subEnt, extraAttributes));
                 }
             }
 
@@ -220,11 +219,8 @@ namespace accoreconsole
             var Vertices = new List<Point>();
             var VerticesNormal = new List<Point>();
             var Farray = new List<int>();
-            Dictionary<Point, int> keyValuePairs_v = new Dictionary<Point, int>();
-            Dictionary<Point, int> keyValuePairs_vn = new Dictionary<Point, int>();
             var Farray_v = new List<int>();
             var Farray_vn = new List<int>();
-            List<Point3d> vertexlist = new List<Point3d>(); ;
             try
             {
                 using (Brep brep = new Brep(ent))
@@ -234,22 +230,17 @@ namespace accoreconsole
             catch (OutOfMemoryException ex)
             {
                 LogHelper.Error("OutOfMemoryException" + ex.ToString());
-                vertexlist.Clear(); // Clear the list in case of failure
             }
             catch (Autodesk.AutoCAD.Runtime.Exception ex)
             {
-                vertexlist.Clear(); // Clear the list in case of failure
                 LogHelper.Error("Autodesk.AutoCAD.Runtime.Exception" + ex.ToString());
             }
             catch (Autodesk.AutoCAD.BoundaryRepresentation.Exception ex)
             {
-                vertexlist.Clear(); // Clear the list in case of failure
                 LogHelper.Error("Autodesk.AutoCAD.BoundaryRepresentation.Exception" + ex.ToString());
             }
             catch (Exception ex)
             {
-                vertexlist.Clear(); // Clear the list in case of failure
-
                 LogHelper.Error("堆栈跟踪" + ex.StackTrace);
                 LogHelper.Error(ex.ToString());
             }
@@ -358,7 +349,7 @@ namespace accoreconsole
         {
             #region 瘦身面问题修复
             // 尝试将Entity转换为质点体
-            if (ent is Solid3d Solid3d)
+            if (ent is Solid3d solid3d)
             {
                 // The entity's own colour is written into the shared extraAttributes, so the
                 // caller sees this ColorIndex after the call.
@@ -373,9 +364,8 @@ namespace accoreconsole
                 int _index_vn = 1;
                 var Farray_v = new List<int>();
                 var Farray_vn = new List<int>();
-                var subCadEntityByPolyline3D = new List<CadEntityByPolyline3d>();
 
-                LogHelper.Debug(Solid3d.Handle.ToString());
+                LogHelper.Debug(solid3d.Handle.ToString());
                 try
                 {
 
@@ -390,7 +380,6 @@ namespace accoreconsole
                             try
                             {
                                 vertexCount = brep.Vertices.Count();
-                                _ = vertexCount; // 可以赋给 _ 表示丢弃
                             }
                             catch (Autodesk.AutoCAD.BoundaryRepresentation.Exception ex)
                             {
@@ -468,10 +457,10 @@ namespace accoreconsole
 
                 CadEntityBySolid cadEntityBySolid = new CadEntityBySolid()
                 {
-                    Handle = string.IsNullOrEmpty(extraAttributes.Handle) ? Solid3d.Handle.ToString() : extraAttributes.Handle,
-                    DexId = Solid3d.Handle.Value,
-                    Layer = Solid3d.Layer,
-                    OwnerHandle = Solid3d.OwnerId.Handle.ToString(),
+                    Handle = string.IsNullOrEmpty(extraAttributes.Handle) ? solid3d.Handle.ToString() : extraAttributes.Handle,
+                    DexId = solid3d.Handle.Value,
+                    Layer = solid3d.Layer,
+                    OwnerHandle = solid3d.OwnerId.Handle.ToString(),
                     Type = "Solid3d",
                     REVITID = REVITID,
                     Color = extraAttributes.ColorIndex,
@@ -926,12 +915,10 @@ namespace accoreconsole
             try
             {
                 Polyline pline = new Polyline(bulges.Count);
-                double bulgeSum = 0.0;
                 for (int i = 0; i < bulges.Count; i++)
                 {
                     var v = bulges[i];
                     pline.AddVertexAt(i, v.Vertex, v.Bulge, 0, 0);
-                    bulgeSum += v.Bulge;
                 }
                 return pline;
             }
@@ -953,26 +940,26 @@ namespace accoreconsole
             bool isError = false;
             try
             {
-                if (entsource is Hatch h)
+                if (entsource is Hatch sourceHatch)
                 {
                     // The loops are copied into a fresh hatch and evaluated there, so the source
                     // hatch is only read.
                     Hatch hatch = new Hatch();
                     hatch.SetDatabaseDefaults();
-                    hatch.Normal = h.Normal;
-                    hatch.Elevation = h.Elevation;
-                    for (int m = 0; m < h.NumberOfLoops; m++)
+                    hatch.Normal = sourceHatch.Normal;
+                    hatch.Elevation = sourceHatch.Elevation;
+                    for (int m = 0; m < sourceHatch.NumberOfLoops; m++)
                     {
-                        HatchLoop hatchLoop = h.GetLoopAt(m);
+                        HatchLoop hatchLoop = sourceHatch.GetLoopAt(m);
                         if (hatchLoop.IsPolyline) // HatchLoop是多段线
                         {
                             BulgeVertexCollection bulges = hatchLoop.Polyline;
                             Point2dCollection points2d = new Point2dCollection();
                             DoubleCollection doubles = new DoubleCollection();
-                            foreach (BulgeVertex tz in bulges)
+                            foreach (BulgeVertex vertex in bulges)
                             {
-                                points2d.Add(tz.Vertex);
-                                doubles.Add(tz.Bulge);
+                                points2d.Add(vertex.Vertex);
+                                doubles.Add(vertex.Bulge);
                             }
                             hatch.AppendLoop(hatchLoop.LoopType, points2d, doubles);
                         }
@@ -1014,7 +1001,7 @@ namespace accoreconsole
                         // If evaluation fails, the copy is released, the source hatch is used
                         // from here on and BoundaryData is later written as "".
                         hatch.Dispose();
-                        hatch = (Autodesk.AutoCAD.DatabaseServices.Hatch)entsource;
+                        hatch = sourceHatch;
                         isError = true;
                     }
                     var REVITID = GetREVITID(entsource);
@@ -1023,30 +1010,16 @@ namespace accoreconsole
                         Tools.CommonVariables.RevitIds.Add(REVITID);
                     }
                     var loopCount = hatch.NumberOfLoops;
-                    BulgeVertexCollection bulgeVertices = new BulgeVertexCollection();
-                    Curve2dCollection curves1 = new Curve2dCollection();
                     StringBuilder svgPath = new StringBuilder();
 
                     var curvesLine2d = new List<CadEntityByLine>();
-                    var polyline = new List<CadEntityByPolyline>();
+                    var polylines = new List<CadEntityByPolyline>();
                     var curvesEliipses = new List<CadEntityByEllipse>();
                     var curvesArc = new List<CadEntityByArc>();
                     var curvesSpline = new List<CadEntityBySpline>();
                     for (int i = 0; i < loopCount; i++)
                     {
-                        HatchLoop hatchLoop1 = null;
-                        hatchLoop1 = hatch.GetLoopAt(i);
-                        bool isClockwise = false;
-                        if (hatchLoop1.IsPolyline)
-                        {
-                            isClockwise = !IsClockwise((BulgeVertexCollection)hatchLoop1.Polyline);
-                        }
-                        else if (hatchLoop1.Curves != null && hatchLoop1.Curves.Count > 0)
-                        {
-
-                            isClockwise = !IsClockwise((Curve2dCollection)hatchLoop1.Curves);
-
-                        }
+                        HatchLoop hatchLoop1 = hatch.GetLoopAt(i);
 
                         if (hatchLoop1.IsPolyline)
                         {
@@ -1055,7 +1028,7 @@ namespace accoreconsole
                             {
                                 if (pline != null)
                                 {
-                                    polyline.Add(CadEntityByPolyline(pline, extraAttributes));
+                                    polylines.Add(CadEntityByPolyline(pline, extraAttributes));
                                 }
                             }
                             if (bulges != null && bulges.Count > 0)
@@ -1081,15 +1054,14 @@ namespace accoreconsole
                                     else
                                     {
                                         // 绘制圆弧
-                                        Point2d center, midPoint;
+                                        Point2d center;
                                         double radius, startAngle, endAngle;
                                         bool isCounterClockwise;
                                         CalculateArcParameters(currentPoint, nextPoint, bulge, out center, out radius, out startAngle, out endAngle, out isCounterClockwise);
 
-                                        double sweepAngle = Math.Abs(endAngle - startAngle);
                                         // Here the final R field is 1 when the bulge is negative.
-                                        int largeArcFlag = (!isCounterClockwise) ? 1 : 0;
-                                        svgPath.AppendFormat(CultureInfo.InvariantCulture, "R{0},{1},{2},{3},{4},{5} ", center.X.ToString("f2", CultureInfo.InvariantCulture), center.Y.ToString("f2", CultureInfo.InvariantCulture), radius, startAngle, endAngle, largeArcFlag);
+                                        int clockwiseFlag = (!isCounterClockwise) ? 1 : 0;
+                                        svgPath.AppendFormat(CultureInfo.InvariantCulture, "R{0},{1},{2},{3},{4},{5} ", center.X.ToString("f2", CultureInfo.InvariantCulture), center.Y.ToString("f2", CultureInfo.InvariantCulture), radius, startAngle, endAngle, clockwiseFlag);
                                     }
                                 }
                             }
@@ -1120,10 +1092,10 @@ namespace accoreconsole
                                             // set below places them.
                                             var start3dPoint = new Point3d(line.StartPoint.X, line.StartPoint.Y, hatch.Elevation);
                                             var end3dPoint = new Point3d(line.EndPoint.X, line.EndPoint.Y, hatch.Elevation);
-                                            Line polyline2d = new Line(start3dPoint, end3dPoint);
-                                            curvesLine2d.Add(CadEntityByLine(polyline2d, extraAttributes));
+                                            Line dbLine = new Line(start3dPoint, end3dPoint);
+                                            curvesLine2d.Add(CadEntityByLine(dbLine, extraAttributes));
 
-                                            polyline2d.Dispose();
+                                            dbLine.Dispose();
                                         }
                                         else if (curve is CircularArc2d arc)
                                         {
@@ -1132,10 +1104,10 @@ namespace accoreconsole
                                             double radius = arc.Radius;
                                             double startAngle = arc.StartAngle;
                                             double endAngle = arc.EndAngle;
-                                            Arc polyline2d = new Arc(center, radius, startAngle, endAngle);
-                                            curvesArc.Add(CadEntityByArc(polyline2d, extraAttributes));
+                                            Arc dbArc = new Arc(center, radius, startAngle, endAngle);
+                                            curvesArc.Add(CadEntityByArc(dbArc, extraAttributes));
 
-                                            polyline2d.Dispose();
+                                            dbArc.Dispose();
                                         }
                                         else if (curve is EllipticalArc2d ellipticalArc)
                                         {
@@ -1144,16 +1116,16 @@ namespace accoreconsole
                                             double radiusRatio = ellipticalArc.MinorRadius / ellipticalArc.MajorRadius;
                                             double startAngle = ellipticalArc.StartAngle;
                                             double endAngle = ellipticalArc.EndAngle;
-                                            Ellipse polyline2d = new Ellipse(center, Autodesk.AutoCAD.Geometry.Vector3d.ZAxis, majorAxis, radiusRatio, startAngle, endAngle);
-                                            curvesEliipses.Add(CadEntityByEllipse(polyline2d, extraAttributes));
+                                            Ellipse dbEllipse = new Ellipse(center, Autodesk.AutoCAD.Geometry.Vector3d.ZAxis, majorAxis, radiusRatio, startAngle, endAngle);
+                                            curvesEliipses.Add(CadEntityByEllipse(dbEllipse, extraAttributes));
 
-                                            polyline2d.Dispose();
+                                            dbEllipse.Dispose();
                                         }
                                         else if (curve is CompositeCurve2d || curve is ExternalCurve2d || curve is OffsetCurve2d || curve is NurbCurve2d)
                                         {
                                             // NurbCurve2d is tested before SplineEntity2d, so
                                             // NURBS edges take this 20-sample polyline path.
-                                            Point2dCollection points = new Point2dCollection(curve.GetSamplePoints(20)); ;
+                                            Point2dCollection points = new Point2dCollection(curve.GetSamplePoints(20));
 
                                             // 创建一个多段线
                                             Polyline polyline2d = new Polyline();
@@ -1165,7 +1137,7 @@ namespace accoreconsole
                                             }
 
                                             polyline2d.Elevation = hatch.Elevation;
-                                            polyline.Add(CadEntityByPolyline(polyline2d, extraAttributes));
+                                            polylines.Add(CadEntityByPolyline(polyline2d, extraAttributes));
 
                                             polyline2d.Dispose();
 
@@ -1179,9 +1151,9 @@ namespace accoreconsole
                                             // the step is 1/29.
                                             double paramIncrement = (spline.EndParameter - startParam) / 29;   // 30 points
 
-                                            for (int i1 = 0; i1 < 30; i1++)
+                                            for (int sample = 0; sample < 30; sample++)
                                             {
-                                                double param = startParam + i1 * paramIncrement;
+                                                double param = startParam + sample * paramIncrement;
                                                 Point2d pt = spline.EvaluatePoint(param);
                                                 points.Add(new Point3d(pt.X, pt.Y, hatch.Elevation));
                                             }
@@ -1214,7 +1186,7 @@ namespace accoreconsole
                     }
                     var blockEntityList = new CadEntityList();
                     blockEntityList.CadEntityByLine.AddRange(curvesLine2d);
-                    blockEntityList.CadEntityByPolylines.AddRange(polyline);
+                    blockEntityList.CadEntityByPolylines.AddRange(polylines);
                     blockEntityList.CadEntityByArcs.AddRange(curvesArc);
                     blockEntityList.CadEntityByEllipses.AddRange(curvesEliipses);
                     blockEntityList.CadEntityBySpline.AddRange(curvesSpline);
@@ -1224,16 +1196,14 @@ namespace accoreconsole
                     {
                         blockDic.Add(entsource.Handle.ToString(), new CadBlock() { Name = entsource.Handle.ToString(), Entities = blockEntityList });
                     }
-                    CadEntityByBlockReference cadEntityByBlockReference = new CadEntityByBlockReference();
+                    CadEntityByBlockReference cadEntityByBlockReference;
                     if (!Tools.CommonVariables.RevitIds.Contains(REVITID))
                     {
                         Tools.CommonVariables.RevitIds.Add(REVITID);
                     }
-                    var ecs = ((Entity)hatch).Ecs;
-
                     // The hatch's ECS matrix maps the plane-local boundary pieces into world
                     // space.
-                    var blockTransform = ecs.ToArray();
+                    var blockTransform = hatch.Ecs.ToArray();
                     //写入块定义
                     cadEntityByBlockReference = new CadEntityByBlockReference()
                     {
@@ -1256,7 +1226,7 @@ namespace accoreconsole
                         AttributeReferences = new List<CadEntityByText>(),
                         LineWeight = Tools.GetLineWeightValue(hatch, extraAttributes.IsInsertBlock, extraAttributes.BlockLineWeight),
                         LineType = Tools.GetLineType(hatch),
-                        LinetypeScale = ((Entity)hatch).LinetypeScale,
+                        LinetypeScale = hatch.LinetypeScale,
                         Sort = extraAttributes.Sort,
                         BlockTransform = blockTransform
                     };
@@ -1490,9 +1460,9 @@ namespace accoreconsole
 
                     // The final R field is 1 when the bulge is negative (clockwise) and 0
                     // otherwise. Angles are written to four decimals.
-                    int largeArc = isCCW ? 0 : 1;
+                    int clockwiseFlag = isCCW ? 0 : 1;
                     path.AppendFormat(CultureInfo.InvariantCulture,
-                        "R{0:f2},{1:f2},{2:f2},{3:f4},{4:f4},{5} ", center.X, center.Y, radius, startAngle, endAngle, largeArc);
+                        "R{0:f2},{1:f2},{2:f2},{3:f4},{4:f4},{5} ", center.X, center.Y, radius, startAngle, endAngle, clockwiseFlag);
                 }
             }
 
@@ -1523,13 +1493,13 @@ namespace accoreconsole
                         path.AppendFormat(CultureInfo.InvariantCulture,
                             "L{0:f2},{1:f2} ", endPoint.X, endPoint.Y);
 
-                        var l = new Line(
+                        var dbLine = new Line(
                             new Point3d(line.StartPoint.X, line.StartPoint.Y, elevation),
                             new Point3d(endPoint.X, endPoint.Y, elevation));
 
-                        entityList.CadEntityByLine.Add(CadEntityByLine(l, attr));
+                        entityList.CadEntityByLine.Add(CadEntityByLine(dbLine, attr));
 
-                        l.Dispose();
+                        dbLine.Dispose();
                         break;
 
                     case CircularArc2d arc:
@@ -1538,17 +1508,17 @@ namespace accoreconsole
                         double startAng = arc.StartAngle;
                         double endAng = arc.EndAngle;
                         // For circular edges the final R field is 1 when the arc is clockwise.
-                        int largeArc = arc.IsClockWise ? 1 : 0;
+                        int clockwiseFlag = arc.IsClockWise ? 1 : 0;
 
                         path.AppendFormat(CultureInfo.InvariantCulture,
-                            "R{0:f2},{1:f2},{2:f2},{3:f4},{4:f4},{5} ", center.X, center.Y, radius, startAng, endAng, largeArc);
+                            "R{0:f2},{1:f2},{2:f2},{3:f4},{4:f4},{5} ", center.X, center.Y, radius, startAng, endAng, clockwiseFlag);
 
-                        var a = new Arc(
+                        var dbArc = new Arc(
                             new Point3d(center.X, center.Y, elevation),
                             radius, startAng, endAng);
-                        entityList.CadEntityByArcs.Add(CadEntityByArc(a, attr));
+                        entityList.CadEntityByArcs.Add(CadEntityByArc(dbArc, attr));
 
-                        a.Dispose();
+                        dbArc.Dispose();
                         break;
 
                     case EllipticalArc2d ellipse:
@@ -1563,16 +1533,16 @@ namespace accoreconsole
                         path.AppendFormat(CultureInfo.InvariantCulture,
                             "E{0:f2},{1:f2},{2:f2},{3:f2},{4:f4},{5:f4},{6:f4} ", ellipseCenter.X, ellipseCenter.Y, ellipse.MajorRadius, axisRatio, rotation, ellipse.StartAngle, ellipse.EndAngle);
 
-                        var e = new Ellipse(
+                        var dbEllipse = new Ellipse(
                             new Point3d(ellipseCenter.X, ellipseCenter.Y, elevation),
                             Vector3d.ZAxis,
                             new Vector3d(axis.X, axis.Y, 0),
                             axisRatio,
                             ellipse.StartAngle,
                             ellipse.EndAngle);
-                        entityList.CadEntityByEllipses.Add(CadEntityByEllipse(e, attr));
+                        entityList.CadEntityByEllipses.Add(CadEntityByEllipse(dbEllipse, attr));
 
-                        e.Dispose();
+                        dbEllipse.Dispose();
                         break;
 
                     // Any other curve is flattened to 30 samples. The first sample is not written
@@ -1733,7 +1703,6 @@ namespace accoreconsole
             if (spline.NumControlPoints < 2)
                 return new StringBuilder();
 
-            var first = spline.GetControlPointAt(0);
             svgPath.Append($"S");
 
             for (int i = 1; i < spline.NumControlPoints; i++)
@@ -1840,10 +1809,10 @@ namespace accoreconsole
         /// <summary>
         /// 将顶点坐标转换为顶点的数据的结构
         /// </summary>
-        /// <param name="number"></param>
+        /// <param name="vertexCount"></param>
         /// <param name="polyline"></param>
         /// <returns></returns>
-        private static List<AcDbSegment> GetVerticeList(int number, Polyline polyline)
+        private static List<AcDbSegment> GetVerticeList(int vertexCount, Polyline polyline)
         {
             // 获取顶点坐标的数据
             List<AcDbSegment> _list = new List<AcDbSegment>();
@@ -1858,34 +1827,24 @@ namespace accoreconsole
             try
             {
                 // One entry per segment index. Segment types other than Line and Arc add nothing,
-                // so the list can be shorter than number.
-                for (int i = 0; i < number; i++)
+                // so the list can be shorter than vertexCount.
+                for (int i = 0; i < vertexCount; i++)
                 {
                     SegmentType type = polyline.GetSegmentType(i);
-                    //compare:坐标点辐射比较
-                    bool subCompare;
-                    if (polyline.GetStartWidthAt(i) == 0)
-                    {
-                        subCompare = polyline.GetEndWidthAt(i) == 0 ? false : true;
-                    }
-                    else
-                    {
-                        subCompare = true;
-                    }
-                    double bulged = polyline.GetBulgeAt(i);
+                    double bulge = polyline.GetBulgeAt(i);
                     double startwidth = polyline.GetStartWidthAt(i);
                     double endwidth = polyline.GetEndWidthAt(i);
                     // Line segments always get the normal (0,0,1). Arc segments below carry their
                     // own normal and centre.
                     if (type == SegmentType.Line)
                     {
-                        LineSegment3d vert = polyline.GetLineSegmentAt(i);
+                        LineSegment3d segment = polyline.GetLineSegmentAt(i);
                         _list.Add(new AcDbSegment()
                         {
-                            EndPoint = new Point(vert.EndPoint.X, vert.EndPoint.Y, vert.EndPoint.Z, CommonVariables.ReservedDigits),
-                            StartPoint = new Point(vert.StartPoint.X, vert.StartPoint.Y, vert.StartPoint.Z, CommonVariables.ReservedDigits),
+                            EndPoint = new Point(segment.EndPoint.X, segment.EndPoint.Y, segment.EndPoint.Z, CommonVariables.ReservedDigits),
+                            StartPoint = new Point(segment.StartPoint.X, segment.StartPoint.Y, segment.StartPoint.Z, CommonVariables.ReservedDigits),
                             Normal = new Point(0, 0, 1),//直线
-                            Bulge = bulged,
+                            Bulge = bulge,
                             StartWidth = startwidth,
                             EndWidth = endwidth,
 
@@ -1893,14 +1852,14 @@ namespace accoreconsole
                     }
                     else if (type == SegmentType.Arc)
                     {
-                        CircularArc3d vert = polyline.GetArcSegmentAt(i);
+                        CircularArc3d segment = polyline.GetArcSegmentAt(i);
                         _list.Add(new AcDbSegment()
                         {
-                            EndPoint = new Point(vert.EndPoint.X, vert.EndPoint.Y, vert.EndPoint.Z, CommonVariables.ReservedDigits),
-                            StartPoint = new Point(vert.StartPoint.X, vert.StartPoint.Y, vert.StartPoint.Z, CommonVariables.ReservedDigits),
-                            CenterPoint = new Point(vert.Center.X, vert.Center.Y, vert.Center.Z, CommonVariables.ReservedDigits),
-                            Normal = new Point(vert.Normal.X, vert.Normal.Y, vert.Normal.Z, CommonVariables.ReservedDigits),//弧线
-                            Bulge = bulged,
+                            EndPoint = new Point(segment.EndPoint.X, segment.EndPoint.Y, segment.EndPoint.Z, CommonVariables.ReservedDigits),
+                            StartPoint = new Point(segment.StartPoint.X, segment.StartPoint.Y, segment.StartPoint.Z, CommonVariables.ReservedDigits),
+                            CenterPoint = new Point(segment.Center.X, segment.Center.Y, segment.Center.Z, CommonVariables.ReservedDigits),
+                            Normal = new Point(segment.Normal.X, segment.Normal.Y, segment.Normal.Z, CommonVariables.ReservedDigits),//弧线
+                            Bulge = bulge,
                             StartWidth = startwidth,
                             EndWidth = endwidth,
                         });
@@ -1943,11 +1902,11 @@ namespace accoreconsole
                             SegmentType type = polyline.GetSegmentType(i);
                             if (type == SegmentType.Line)
                             {
-                                LineSegment3d vert = polyline.GetLineSegmentAt(i);
+                                LineSegment3d segment = polyline.GetLineSegmentAt(i);
                                 _list.Add(new AcDbSegment()
                                 {
-                                    EndPoint = new Point(vert.EndPoint.X, vert.EndPoint.Y, vert.EndPoint.Z, CommonVariables.ReservedDigits),
-                                    StartPoint = new Point(vert.StartPoint.X, vert.StartPoint.Y, vert.StartPoint.Z, CommonVariables.ReservedDigits),
+                                    EndPoint = new Point(segment.EndPoint.X, segment.EndPoint.Y, segment.EndPoint.Z, CommonVariables.ReservedDigits),
+                                    StartPoint = new Point(segment.StartPoint.X, segment.StartPoint.Y, segment.StartPoint.Z, CommonVariables.ReservedDigits),
                                     Bulge = polyline.GetBulgeAt(i),
                                     StartWidth = polyline.GetStartWidthAt(i),
                                     EndWidth = polyline.GetEndWidthAt(i),
@@ -1956,16 +1915,16 @@ namespace accoreconsole
                             }
                             else if (type == SegmentType.Arc)
                             {
-                                CircularArc3d vert = polyline.GetArcSegmentAt(i);
+                                CircularArc3d segment = polyline.GetArcSegmentAt(i);
                                 _list.Add(new AcDbSegment()
                                 {
-                                    EndPoint = new Point(vert.EndPoint.X, vert.EndPoint.Y, vert.EndPoint.Z, CommonVariables.ReservedDigits),
-                                    StartPoint = new Point(vert.StartPoint.X, vert.StartPoint.Y, vert.StartPoint.Z, CommonVariables.ReservedDigits),
+                                    EndPoint = new Point(segment.EndPoint.X, segment.EndPoint.Y, segment.EndPoint.Z, CommonVariables.ReservedDigits),
+                                    StartPoint = new Point(segment.StartPoint.X, segment.StartPoint.Y, segment.StartPoint.Z, CommonVariables.ReservedDigits),
                                     Bulge = polyline.GetBulgeAt(i),
-                                    CenterPoint = new Point(vert.Center.X, vert.Center.Y, vert.Center.Z, CommonVariables.ReservedDigits),
+                                    CenterPoint = new Point(segment.Center.X, segment.Center.Y, segment.Center.Z, CommonVariables.ReservedDigits),
                                     StartWidth = polyline.GetStartWidthAt(i),
                                     EndWidth = polyline.GetEndWidthAt(i),
-                                    Normal = new Point(vert.Normal.X, vert.Normal.Y, vert.Normal.Z, CommonVariables.ReservedDigits)
+                                    Normal = new Point(segment.Normal.X, segment.Normal.Y, segment.Normal.Z, CommonVariables.ReservedDigits)
                                 });
                             }
                         }
@@ -2127,7 +2086,7 @@ namespace accoreconsole
                 }
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return "";
             }
@@ -2142,8 +2101,7 @@ namespace accoreconsole
         internal static string GetSpecialChar(string txt)
         {
             Regex regSpecSyb = new Regex(@"(%%\d{2,3})");
-            Regex regmatch = new Regex(@"(\\U\+[0-9a-fA-F]{4})");
-            int iLoc = txt.IndexOf("%%");
+            Regex regUnicode = new Regex(@"(\\U\+[0-9a-fA-F]{4})");
             #region
             txt = txt.Replace("%%k", "");
             txt = txt.Replace("%%o", "");
@@ -2171,15 +2129,11 @@ namespace accoreconsole
                 txt = txt.Replace("%%1402%%141", "²");
             }
             #endregion
-            txt = regmatch.Replace(txt, new MatchEvaluator(ReplaceHex));
+            txt = regUnicode.Replace(txt, new MatchEvaluator(ReplaceHex));
 
             // Any remaining %% with two or three digits is looked up in HztxtSpecialSymbols. Codes
             // not in the table stay as written.
-            string text = regSpecSyb.Replace(txt, new MatchEvaluator(SpecSybReplacor));
-            string sym = string.Empty;
-            string symWeight = string.Empty;
-
-            return text;
+            return regSpecSyb.Replace(txt, new MatchEvaluator(SpecSybReplacor));
         }
 
         /// <summary>
@@ -2202,7 +2156,7 @@ namespace accoreconsole
             // If edge p0–p1 and edge p2–p3 cross strictly inside both, the outline is a bow tie.
             // It is then written as two triangles meeting at the crossing point.
             CadModelLib.CadModel.Common.Point intpt = lineIntersect(p0, p1, p2, p3);
-            if (clanm(p0.X, p1.X, intpt.X) && clanm(p0.Y, p1.Y, intpt.Y) && clanm(p2.X, p3.X, intpt.X) && clanm(p2.Y, p3.Y, intpt.Y))
+            if (IsBetween(p0.X, p1.X, intpt.X) && IsBetween(p0.Y, p1.Y, intpt.Y) && IsBetween(p2.X, p3.X, intpt.X) && IsBetween(p2.Y, p3.Y, intpt.Y))
             {
                 bound = "M" + p0.X.ToString() + "," + p0.Y.ToString() + " L" + p2.X.ToString() + "," + p2.Y.ToString() + "," + intpt.X.ToString() + "," + intpt.Y.ToString() + " ";
                 bound = bound + "M" + p1.X.ToString() + "," + p1.Y.ToString() + " L" + p3.X.ToString() + "," + p3.Y.ToString() + "," + intpt.X.ToString() + "," + intpt.Y.ToString() + " Z";
@@ -2211,7 +2165,7 @@ namespace accoreconsole
             // The same test for the other pair, p0–p2 against p1–p3. If this one also holds, it
             // overwrites the path set above.
             intpt = lineIntersect(p0, p2, p1, p3);
-            if (clanm(p0.X, p2.X, intpt.X) && clanm(p0.Y, p2.Y, intpt.Y) && clanm(p1.X, p3.X, intpt.X) && clanm(p1.Y, p3.Y, intpt.Y))
+            if (IsBetween(p0.X, p2.X, intpt.X) && IsBetween(p0.Y, p2.Y, intpt.Y) && IsBetween(p1.X, p3.X, intpt.X) && IsBetween(p1.Y, p3.Y, intpt.Y))
             {
                 bound = "M" + p0.X.ToString() + "," + p0.Y.ToString() + " L" + p1.X.ToString() + "," + p1.Y.ToString() + "," + intpt.X.ToString() + "," + intpt.Y.ToString() + " ";
                 bound = bound + "M" + p2.X.ToString() + "," + p2.Y.ToString() + " L" + p3.X.ToString() + "," + p3.Y.ToString() + "," + intpt.X.ToString() + "," + intpt.Y.ToString() + " Z";
@@ -2227,7 +2181,7 @@ namespace accoreconsole
         /// <param name="b"></param>
         /// <param name="n"></param>
         /// <returns></returns>
-        private static bool clanm(double a, double b, double n)
+        private static bool IsBetween(double a, double b, double n)
         {
             // The bounds are strict, so a crossing exactly at a segment end does not count as
             // inside.
@@ -2252,7 +2206,7 @@ namespace accoreconsole
             // Cramer's rule on A·x + B·y = C. For p0(0,0), p1(2,2), p2(0,2), p3(2,0), det_k = −8
             // and the crossing is (1,1).
             double det_k = A1 * B2 - A2 * B1;
-            // Parallel lines give det_k = 0, and the result is infinite or NaN. clanm rejects
+            // Parallel lines give det_k = 0, and the result is infinite or NaN. IsBetween rejects
             // both, so the plain outline is kept.
             return new CadModelLib.CadModel.Common.Point((B2 * C1 - B1 * C2) / det_k, (A1 * C2 - A2 * C1) / det_k);
         }
@@ -2265,7 +2219,6 @@ namespace accoreconsole
 
         public static void GetMTextToDBText(MText mText, ref List<DBText> dBTexts)
         {
-            var dBs = new List<DBText>();
             //炸开
             DBObjectCollection subEntites = new DBObjectCollection();
             // Explode may yield nested MText. Those are recursed into, and only DBText pieces are
@@ -2322,11 +2275,7 @@ namespace accoreconsole
                     var ACAD_FILTER = recordDic.GetAt(acadFilter).GetObject(OpenMode.ForRead) as DBDictionary;
                     if (ACAD_FILTER != null && ACAD_FILTER.Contains(spatial))
                     {
-                        var spatialFilter1 = ACAD_FILTER.GetAt(spatial).GetObject(OpenMode.ForRead) as SpatialFilter;
-                        if (spatialFilter1 != null)
-                        {
-                            spatialFilter = spatialFilter1;
-                        }
+                        spatialFilter = ACAD_FILTER.GetAt(spatial).GetObject(OpenMode.ForRead) as SpatialFilter;
                     }
                 }
             }
