@@ -303,7 +303,7 @@ namespace accoreconsole
             // Every font's text is merged into the simsun.ttf entry, because simsun.ttf is the
             // fallback for every style. This has to happen before the export loop reads wordLits.
             // Only repeats that sit next to each other are removed.
-            string templist = Tools.RemoveConsecutiveDuplicates(wordlist.ToString());
+            string templist = Tools.RemoveDuplicateChars(wordlist.ToString());
             Tools.CommonVariables.wordLits["simsun.ttf"] = templist;
             // 优化字体样式查找，避免嵌套循环和重复的ContainsKey调用
             var fontToStylesMap = new Dictionary<string, List<string>>();

@@ -892,11 +892,11 @@ namespace accoreconsole
         {
             if (!dict.ContainsKey(fontFileName))
             {
-                dict.Add(fontFileName, RemoveConsecutiveDuplicates(textString));
+                dict.Add(fontFileName, RemoveDuplicateChars(textString));
             }
             else
             {
-                dict[fontFileName] = RemoveConsecutiveDuplicates(dict[fontFileName] + textString);
+                dict[fontFileName] = RemoveDuplicateChars(dict[fontFileName] + textString);
             }
         }
 
@@ -923,7 +923,7 @@ namespace accoreconsole
         /// e.g. "abcab" gives "abc". Null, empty and one-char inputs come back unchanged. The two
         /// halves of a surrogate pair count as separate chars.
         /// </summary>
-        public static string RemoveConsecutiveDuplicates(string input)
+        public static string RemoveDuplicateChars(string input)
         {
             if (string.IsNullOrEmpty(input) || input.Length <= 1)
             {
@@ -984,7 +984,7 @@ namespace accoreconsole
             }
 
             // 如果字符串长度较大时，使用 HashSet 进行去重
-            return RemoveConsecutiveDuplicates(input);
+            return RemoveDuplicateChars(input);
         }
 
 
